@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Management.Automation;
+using System.Text;
+
+namespace UniversalAutomation
+{
+    /// <summary>
+    /// Keeps every tag in ".ua/tags.ps1" as a PowerShell script with one constructor call per tag;
+    /// the file is read back by running it.
+    /// </summary>
+    public class TagSync : EntitySync<Tag>
+    {
+        private readonly IGitService _gitService;
+        private readonly IDatabase _database;
+        private static string TagFile = Path.Combine(".ua", "tags.ps1");
+
+        public TagSync(IGitService gitService, IDatabase database)
+        {
+            _gitService = gitService;
+            _database = database;
+        }
+        public override int Priority => 1;
+
+
+        public override void Remove(Tag entity)
+        {
+            if (!_gitService.FileExists(TagFile))
+            {
+                return;
+            }
+            var file = _gitService.GetFileContent(TagFile);
+            var tags = Deserialize(file);
+            tags = tags.Where(m => !m.Name.Equals(entity.Name, StringComparison.OrdinalIgnoreCase));
+            file = Serialize(tags);
+            _gitService.WriteFileAndCommit(TagFile, file, "Removed tag: "+entity.Name, "System");
+        }
+
+        public override void Set(Tag entity)
+        {
+            string content = string.Empty;
+            if (_gitService.FileExists(TagFile))
+            {
+                 content = _gitService.GetFileContent(TagFile);
+            }
+            var tags = Deserialize(content).ToList();
+            var modified = tags.Any(m => m.Name.Equals(entity.Name, StringComparison.OrdinalIgnoreCase));
+            // Any tag with the same name, ignoring case, is removed first, so setting a tag both
+            // adds new tags and replaces old ones under one name.
+            tags = tags.Where(m => !m.Name.Equals(entity.Name, StringComparison.OrdinalIgnoreCase)).ToList();
+            tags.Add(entity);
+            content = Serialize(tags);
+            _gitService.WriteFileAndCommit(TagFile, content, modified?"Updated tag: "+entity.Name:"Added tag: " + entity.Name, "System");
+        }
+
+        private IEnumerable<Tag> Deserialize(string content)
+        {
+            // Reading the file runs its contents as a PowerShell script and keeps the Tag objects
+            // it returns.
+            using (var pwshInvoke = PowerShell.Create())
+            {
+                pwshInvoke.AddScript(content);
+                return pwshInvoke.Invoke<Tag>();
+            }
+        }
+
+        private static string Quote(string value)
+        {
+            // Doubling single quotes keeps a value inside a PowerShell single-quoted string, so
+            // "O'Neil" is written as 'O''Neil'.
+            return value == null ? null : value.Replace("'", "''");
+        }
+
+        private string Serialize(IEnumerable<Tag> tags)
+        {
+            var sb = new StringBuilder();
+            foreach (var tag in tags)
+            {
+                sb.AppendLine("[UniversalAutomation.Tag]::new('" + Quote(tag.Name) + "', '" + Quote(tag.Description) + "', '" + Quote(tag.Color) + "')");
+            }
+            return sb.ToString();
+        }
+
+        public override void Sync(GitChange gitChange)
+        {
+            if (!gitChange.Path.Equals(".ua/tags.ps1", StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
+
+            if (gitChange.Type == ChangeType.Added)
+            {
+
+                string content = _gitService.GetFileContentAtCommit(".ua/tags.ps1", gitChange.CommitId);
+                var tags = Deserialize(content);
+                foreach (var tag in tags)
+                {
+                    // The Added case inserts every tag with no existence check, unlike the
+                    // Modified case.
+                    _database.Tags.Insert(tag);
+                }
+            }
+
+            if (gitChange.Type == ChangeType.Deleted)
+            {
+                var tags = _database.Tags.ToArray();
+                foreach (var item in tags)
+                {
+                    _database.Tags.Delete(item);
+                }
+            }
+            if (gitChange.Type == ChangeType.Modified)
+            {
+                var content = _gitService.GetFileContentAtCommit(".ua/tags.ps1", gitChange.CommitId);
+                var tags = Deserialize(content);
+
+                foreach (var tag in tags)
+                {
+                    // Adding matches names exactly, while the removal pass below ignores case.
+                    var exists = _database.Tags.Where(m => m.Name == tag.Name).Exists();
+                    if (!exists)
+                    {
+                        _database.Tags.Insert(tag);
+                    }
+                }
+
+                var existingTags = _database.Tags.ToArray();
+                foreach (var tag in existingTags)
+                {
+                    var exists = tags.Any(m => m.Name.Equals(tag.Name, StringComparison.OrdinalIgnoreCase));
+                    if (!exists)
+                    {
+                        // Removing a tag also removes its script links so none are left pointing
+                        // at it.
+                        _database.Tags.Delete(tag);
+                        var scriptTags = _database.ScriptTags.Where(m => m.Tag.Name == tag.Name).ToArray();
+                        foreach (var item in scriptTags)
+                        {
+                            _database.ScriptTags.Delete(item);
+                        }
+                    }
+
+                }
+            }
+        }
+
+    }
+}

@@ -1,0 +1,11 @@
+namespace UniversalAutomation
+{
+	/// <summary>
+	/// Where an identity originated.
+	/// </summary>
+	public enum IdentitySource
+	{
+		Git,
+		Api
+	}
+}
