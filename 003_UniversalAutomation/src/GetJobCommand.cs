@@ -1,6 +1,5 @@
 using Flurl;
 using UniversalAutomation.ViewModels;
-using Nito.AsyncEx.Context;
 using System.Management.Automation;
 using System.Security;
 using UniversalAutomation.Common.Models;

@@ -1,6 +1,5 @@
 using Flurl;
 using UniversalAutomation.ViewModels;
-using Nito.AsyncEx.Context;
 using NodaTime;
 using System;
 using System.Management.Automation;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Flurl;
 using Flurl.Http;
 using System.Linq;
 using System.Net.Http;

@@ -3,7 +3,7 @@ using UniversalAutomation.Cmdlets;
 
 namespace UniversalAutomation
 {
-    [Cmdlet(VerbsLifecycle.Revoke, "UAAppToken")]
+    [Cmdlet(VerbsSecurity.Revoke, "UAAppToken")]
     public class RevokeAppTokenCommand : RemoteCommand
     {
         [Parameter(Mandatory = true, ValueFromPipeline = true, Position = 0)]

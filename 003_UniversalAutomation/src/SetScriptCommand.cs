@@ -1,5 +1,4 @@
 using System.Management.Automation;
-using UniversalAutomation.Common.Utilities;
 
 namespace UniversalAutomation
 {
@@ -89,7 +88,7 @@ namespace UniversalAutomation
                 currentScript.ErrorAction = ScriptErrorAction;
             }
 
-            // Status is matched in lower case, so the three review spellings all map to Pending.
+            // Status is matched in lower case, so the three review spellings all map to Pending_Review.
             if(MyInvocation.BoundParameters.ContainsKey("Status"))
             {
                 if(Status.ToLower() == "draft")
@@ -98,7 +97,7 @@ namespace UniversalAutomation
                 }
                 if(Status.ToLower() == "pending review" || Status.ToLower() == "review" || Status.ToLower() == "pending")
                 {
-                    currentScript.Status = ScriptStatus.Pending;
+                    currentScript.Status = ScriptStatus.Pending_Review;
                 }
                 if(Status.ToLower() == "published")
                 {

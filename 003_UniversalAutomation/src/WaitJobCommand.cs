@@ -18,7 +18,7 @@ namespace UniversalAutomation
         public Int32 Timeout { get; set; }
   
         /// <summary>
-        /// Polls once a second while the job is Created, Started or Waiting.
+        /// Polls once a second while the job is Queued, Running or WaitingOnFeedback.
         /// </summary>
         protected override void ProcessRecord()
         {
@@ -27,7 +27,7 @@ namespace UniversalAutomation
                 JobId = Job.Id;
             }
             Int32 counter = 0;
-            for (var job = RestService.Get<Job>(JobId); job.Status == JobStatus.Created || job.Status == JobStatus.Started || job.Status == JobStatus.Waiting; job = RestService.Get<Job>(JobId))
+            for (var job = RestService.Get<Job>(JobId); job.Status == JobStatus.Queued || job.Status == JobStatus.Running || job.Status == JobStatus.WaitingOnFeedback; job = RestService.Get<Job>(JobId))
             {
                 // Timeout is in milliseconds, checked against 1000 ms per poll; for example 2500
                 // throws on the fourth check, after about 3 seconds. Without Timeout it waits

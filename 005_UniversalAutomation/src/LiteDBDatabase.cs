@@ -55,7 +55,7 @@ namespace UniversalAutomation
                 new ConnectionString
                 {
                     Filename = connectionString,
-                    Mode = LiteDB.FileMode.Exclusive
+                    Connection = ConnectionType.Direct
                 });
             AppTokens = new LiteDBTable<AppToken>(_repository, logger);
             Computers = new LiteDBTable<Computer>(_repository, logger);
@@ -80,7 +80,7 @@ namespace UniversalAutomation
         }
 
         /// <summary>
-        /// Jobs still New, Queued or Running at startup have no live execution left behind them.
+        /// Jobs still Queued or Running at startup have no live execution left behind them.
         /// Call this before new jobs are queued, or jobs just started would be marked failed as
         /// well.
         /// </summary>
@@ -88,7 +88,7 @@ namespace UniversalAutomation
         {
             // ToArray reads every matching job before the first update, so the query is not
             // enumerated while its collection is being changed.
-            foreach (var job in Jobs.Where(m => m.Status == JobStatus.New || m.Status == JobStatus.Running || m.Status == JobStatus.Queued).ToArray())
+            foreach (var job in Jobs.Where(m => m.Status == JobStatus.Running || m.Status == JobStatus.Queued).ToArray())
             {
                 job.Status = JobStatus.Failed;
                 Jobs.Update(job);

@@ -15,7 +15,7 @@ namespace UniversalAutomation
     public class LiteDBTable<T> : ITable<T>, IUaQueryable<T> where T : IModel
     {
         private readonly ILogger _logger;
-        private readonly LiteQueryable<T> _queryable;
+        private readonly ILiteQueryable<T> _queryable;
         private LiteRepository _liteRepository;
 
         public LiteDBTable(LiteRepository liteRepository, ILogger logger)
@@ -24,7 +24,7 @@ namespace UniversalAutomation
             _logger = logger;
         }
 
-        private LiteDBTable(LiteQueryable<T> queryable, LiteRepository liteRepository)
+        private LiteDBTable(ILiteQueryable<T> queryable, LiteRepository liteRepository)
         {
             _queryable = queryable;
             _liteRepository = liteRepository;
@@ -34,13 +34,13 @@ namespace UniversalAutomation
         /// A table with no pending query starts a fresh query on every call, so results always
         /// reflect the current file.
         /// </summary>
-        private LiteQueryable<T> Queryable => _queryable ?? _liteRepository.Query<T>();
+        private ILiteQueryable<T> Queryable => _queryable ?? _liteRepository.Query<T>();
 
         public void Delete(T item)
         {
             _logger.LogTrace($"Delete {typeof(T)} - Id: {item.Id}");
             // Deletes by Id only; other fields of the item are not compared.
-            _liteRepository.Delete<T>(x => x.Id == item.Id);
+            _liteRepository.DeleteMany<T>(x => x.Id == item.Id);
         }
 
         public IEnumerable<T> Get()
@@ -89,7 +89,7 @@ namespace UniversalAutomation
 
         public IUaQueryable<T> Limit(int limit)
         {
-            return new LiteDBTable<T>(Queryable.Limit(limit), _liteRepository);
+            return new LiteDBTable<T>((ILiteQueryable<T>)Queryable.Limit(limit), _liteRepository);
         }
 
         public T Single()
@@ -99,7 +99,7 @@ namespace UniversalAutomation
 
         public IUaQueryable<T> Skip(int skip)
         {
-            return new LiteDBTable<T>(Queryable.Skip(skip), _liteRepository);
+            return new LiteDBTable<T>((ILiteQueryable<T>)Queryable.Skip(skip), _liteRepository);
         }
 
         public T[] ToArray()
