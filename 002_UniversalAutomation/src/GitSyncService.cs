@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
 using Microsoft.Extensions.Logging;
-using UniversalAutomation.Common.Logging;
 
 namespace UniversalAutomation
 {
@@ -165,7 +164,7 @@ namespace UniversalAutomation
 
             _logger.LogDebug("Latest commit Id: {0}, Number of changes since last sync: {1}", newStatus.CommitId, newStatus.Changes);
 
-            var result = GitStatusResult.Unknown;
+            var result = GitStatusResult.Running;
             var resultMessage = string.Empty;
 
             try
@@ -182,7 +181,7 @@ namespace UniversalAutomation
                     }
                 }
 
-                result = GitStatusResult.Ok;
+                result = GitStatusResult.Success;
 
                 resultMessage = $"Latest commit Id: {newStatus.CommitId}, Number of changes since last sync: {newStatus.Changes}";
             }

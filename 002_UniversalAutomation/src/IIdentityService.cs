@@ -8,7 +8,7 @@ namespace UniversalAutomation
         /// Returns the identity asynchronously; the other members are synchronous.
         /// </summary>
         Task<Identity> GetIdentityAsync();
-        Identity GetOrCreateIdentity(string name, IdentitySource source);
+        Identity GetOrCreateIdentity(string name, IdentitySource source = IdentitySource.Git);
         AppToken GetAppToken();
     }
 }

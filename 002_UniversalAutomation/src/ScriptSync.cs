@@ -80,6 +80,9 @@ namespace UniversalAutomation {
                 foreach (var path in foldersInPath) {
                     parentFolder = _database.Folders.Where(m => m.Parent.Id == folderId && m.Name == path)
                         .FirstOrDefault();
+                    if (parentFolder == null)
+                        break;
+                    folderId = (int)parentFolder.Id;
                 }
                 if (parentFolder == null) {
                     parentFolder = new Folder() {
@@ -98,7 +101,7 @@ namespace UniversalAutomation {
                     CreatedTime = DateTime.UtcNow,
                     FullPath = change.Path,
                     Name = change.Path.Split('/').Last(),
-                    Status = ScriptStatus.Active,
+                    Status = ScriptStatus.Published,
                     Folder = parentFolder,
                     Identity = author,
                     CommitNotes = change.Notes

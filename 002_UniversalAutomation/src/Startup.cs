@@ -140,12 +140,13 @@ namespace UniversalAutomation
             services.AddCors(options => options.AddPolicy("CorsPolicy",
             builder =>
             {
-                builder.AllowAnyOrigin()
+                builder.SetIsOriginAllowed(origin => true)
                     .AllowAnyMethod()
                     .AllowAnyHeader()
                     .AllowCredentials();
             }));
-            services.AddMvc();
+            services.AddMvc(options => options.EnableEndpointRouting = false)
+                .AddNewtonsoftJson(options => options.SerializerSettings.ReferenceLoopHandling = Newtonsoft.Json.ReferenceLoopHandling.Ignore);
             var registryDescriptor = services.FirstOrDefault(descriptor => descriptor.ServiceType.Name == "IRegistryPolicyResolver");
             services.Remove(registryDescriptor);
             var provider = services.BuildServiceProvider();
@@ -167,6 +168,8 @@ namespace UniversalAutomation
                     database.PowerShellVersions.Insert(group);
                 }
             }
+            // The database file stays with the application's own provider alone.
+            provider.Dispose();
         }
 
         public void Configure(IApplicationBuilder app, IHostingEnvironment env, ILoggerFactory loggerFactory)

@@ -118,11 +118,18 @@ namespace UniversalAutomation
 
                 foreach (var tag in tags)
                 {
-                    // Adding matches names exactly, while the removal pass below ignores case.
-                    var exists = _database.Tags.Where(m => m.Name == tag.Name).Exists();
-                    if (!exists)
+                    // Matching names exactly, a new tag is added and a known one takes the file's
+                    // color and description, while the removal pass below ignores case.
+                    var existing = _database.Tags.Where(m => m.Name == tag.Name).FirstOrDefault();
+                    if (existing == null)
                     {
                         _database.Tags.Insert(tag);
+                    }
+                    else
+                    {
+                        existing.Color = tag.Color;
+                        existing.Description = tag.Description;
+                        _database.Tags.Update(existing);
                     }
                 }
 

@@ -81,7 +81,7 @@ namespace UniversalAutomation
             if (change.Path != ".ua/variables.ps1")
                 return;
 
-            if (change.Type == ChangeType.Add || change.Type == ChangeType.Modify || change.Type == ChangeType.Rename)
+            if (change.Type == ChangeType.Added || change.Type == ChangeType.Modified || change.Type == ChangeType.Renamed)
             {
                 var contents = _gitService.GetFileContentAtCommit(change.Path, change.CommitId);
                 var variables = _variableSerializer.Deserialize(contents);
