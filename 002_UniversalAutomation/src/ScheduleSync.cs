@@ -172,7 +172,9 @@ namespace UniversalAutomation
                         Cron = item.Cron,
                         Identity = author,
                         TimeZoneString = item.TimeZone,
-                        OneTime = item.OneTime
+                        OneTime = item.OneTime,
+                        UserName = item.UserName,
+                        Password = string.IsNullOrEmpty(item.PasswordVariable) ? null : _database.Variables.Where(m => m.Name == item.PasswordVariable).FirstOrDefault()
                     };
 
                     if (sched.Continuous)

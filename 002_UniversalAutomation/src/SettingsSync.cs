@@ -52,6 +52,10 @@ namespace UniversalAutomation
             if (change.Path != ".ua/settings.ps1")
                 return;
 
+            // Without the file the settings stay as they are; there is always one settings row.
+            if (change.Type == ChangeType.Deleted)
+                return;
+
             var settingsContent = _gitService.GetFileContentAtCommit(change.Path, change.CommitId);
             var settings = _settingsSerializer.Deserialize(settingsContent);
             

@@ -81,6 +81,14 @@ namespace UniversalAutomation
             if (change.Path != ".ua/variables.ps1")
                 return;
 
+            if (change.Type == ChangeType.Deleted)
+            {
+                foreach (var variable in _database.Variables.ToArray())
+                {
+                    _database.Variables.Delete(variable);
+                }
+            }
+
             if (change.Type == ChangeType.Added || change.Type == ChangeType.Modified || change.Type == ChangeType.Renamed)
             {
                 var contents = _gitService.GetFileContentAtCommit(change.Path, change.CommitId);

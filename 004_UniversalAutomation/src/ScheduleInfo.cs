@@ -9,10 +9,12 @@ namespace UniversalAutomation
     {
         /// <summary>
         /// Continuous takes precedence and copies only Delay. Otherwise OneTime beats Cron.
-        /// Credentials are never copied from the schedule.
+        /// The credential is copied as its user name and the name of its password variable.
         /// </summary>
         public ScheduleInfo(Schedule schedule)
         {
+            UserName = schedule.UserName;
+            PasswordVariable = schedule.Password?.Name;
             if (schedule.Continuous)
             {
                 Delay = schedule.Delay;

@@ -73,10 +73,12 @@ namespace UniversalAutomation.Controllers
                 return BadRequest("The token does not validate with the server's issuer, audience and signing key. " + ex.Message);
             }
 
+            // An identity without a role takes the one it is given, else the token's.
             var identity = _identityService.GetOrCreateIdentity(appToken.Identity.Name, IdentitySource.Api);
-            if (identity.Role == null && appToken.Identity.Role != null)
+            if (identity.Role == null)
             {
-                identity.Role = appToken.Identity.Role;
+                var role = RoleOf(new JwtSecurityToken(appToken.Token));
+                identity.Role = appToken.Identity.Role ?? _database.Roles.Where(m => m.Name == role).FirstOrDefault();
                 _database.Identities.Update(identity);
             }
             return Store(appToken.Token, identity);
@@ -96,6 +98,8 @@ namespace UniversalAutomation.Controllers
             return Ok();
         }
 
+        private static string RoleOf(JwtSecurityToken jwt) => jwt.Claims.FirstOrDefault(m => m.Type == ClaimTypes.Role)?.Value;
+
         private AppToken Store(string token, Identity identity)
         {
             var jwt = new JwtSecurityToken(token);
@@ -103,7 +107,7 @@ namespace UniversalAutomation.Controllers
             {
                 Token = token,
                 Identity = identity,
-                Role = jwt.Claims.FirstOrDefault(m => m.Type == ClaimTypes.Role)?.Value,
+                Role = RoleOf(jwt),
                 Created = jwt.ValidFrom,
                 Expiration = jwt.ValidTo
             });

@@ -77,13 +77,13 @@ namespace UniversalAutomation.Controllers
         }
 
         [HttpGet("job")]
-        public JobPagedViewModel Get([FromQuery] JobPagedViewModel page) => Populate(page, null);
+        public JobPagedViewModel Get([FromQuery] JobPagedViewModel viewModel) => Populate(viewModel, null);
 
         [HttpGet("script/{id:long}/job")]
-        public JobPagedViewModel GetByScript(long id, [FromQuery] JobPagedViewModel page) => Populate(page, m => m.Script.Id == id);
+        public JobPagedViewModel GetByScript(long id, [FromQuery] JobPagedViewModel viewModel) => Populate(viewModel, m => m.Script.Id == id);
 
         [HttpGet("identity/{id:long}/job")]
-        public JobPagedViewModel GetByIdentity(long id, [FromQuery] JobPagedViewModel page) => Populate(page, m => m.Identity.Id == id);
+        public JobPagedViewModel GetByIdentity(long id, [FromQuery] JobPagedViewModel viewModel) => Populate(viewModel, m => m.Identity.Id == id);
 
         [HttpGet("Job/{id:long}")]
         public ActionResult<Job> Get(long id)

@@ -144,13 +144,13 @@ namespace UniversalAutomation.Host
 
                     };
 
-                    powerShellInstance.InvocationStateChanged += new EventHandler<PSInvocationStateChangedEventArgs>(PowerShell_InvocationStateChanged);
-
                     _jobWaitEvent = new ManualResetEvent(false);
 
                     var asyncResult = powerShellInstance.BeginInvoke();
 
-                    _jobWaitEvent.WaitOne();
+                    // The invocation reports Completed after each of its statements, so its end is
+                    // awaited on its own handle; CancelJob sets the other.
+                    WaitHandle.WaitAny(new[] { asyncResult.AsyncWaitHandle, _jobWaitEvent });
 
                     if (_canceled)
                     {
@@ -183,19 +183,6 @@ namespace UniversalAutomation.Host
                 response.Error = e.Message + Environment.NewLine + e.StackTrace;
                 response.Success = false;
                 return response;
-            }
-        }
-
-        private void PowerShell_InvocationStateChanged(object sender, PSInvocationStateChangedEventArgs e)
-        {
-            switch (e.InvocationStateInfo.State)
-            {
-                case PSInvocationState.NotStarted:
-                case PSInvocationState.Running:
-                    break;
-                default:
-                    _jobWaitEvent.Set();
-                    break;
             }
         }
 
