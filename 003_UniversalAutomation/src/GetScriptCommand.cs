@@ -92,9 +92,8 @@ namespace UniversalAutomation
                 var filteredScript = new List<Script>();
                 foreach (var s in script)
                 {
-                    // The match relies on Tag's equality, so the piped tag must compare equal to
-                    // the instances in s.Tags. A script whose Tags is null throws here.
-                    if (s.Tags.Contains(Tag))
+                    // A tag matches by its Id; a script without tags matches none.
+                    if (s.Tags?.Any(m => m.Id == Tag?.Id) == true)
                     {
                         filteredScript.Add(s);
                     }

@@ -160,7 +160,7 @@ namespace UniversalAutomation.Git
                     CommitId = m.Sha,
                     Content = ((Blob)m[relativePath].Target).GetContentText(),
                     Author = m.Author.Name,
-                    Message = m.Message,
+                    Message = m.Message.TrimEnd(),
                     Timestamp = m.Author.When.UtcDateTime
                 }).ToList();
         }
@@ -238,7 +238,7 @@ namespace UniversalAutomation.Git
                 Type = type,
                 CommitId = head.Sha,
                 Committer = lastCommit.Author.Name,
-                Notes = lastCommit.Message
+                Notes = lastCommit.Message.TrimEnd()
             };
         }
 

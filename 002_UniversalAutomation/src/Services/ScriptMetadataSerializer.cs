@@ -159,7 +159,8 @@ $ScriptInfo.FullPath = '{5}'
 $ScriptInfo.RequiredPowerShellVersion = '{6}'
 $ScriptInfo.ErrorAction = '{7}'
 $ScriptInfo.DisableManualInvocation = ${8}
-$ScriptInfo", yaml, script.Name?.Replace("'", "''"), script.Description?.Replace("'", "''"), script.ManualTime, tags, script.FullPath?.Replace("'", "''"), script.RequiredPowerShellVersion?.Replace("'", "''"), script.ErrorAction, script.DisableManualInvocation);
+$ScriptInfo.Status = '{9}'
+$ScriptInfo", yaml, script.Name?.Replace("'", "''"), script.Description?.Replace("'", "''"), script.ManualTime, tags, script.FullPath?.Replace("'", "''"), script.RequiredPowerShellVersion?.Replace("'", "''"), script.ErrorAction, script.DisableManualInvocation, script.Status);
 
             return functionScript;
         }
