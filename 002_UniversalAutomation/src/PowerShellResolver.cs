@@ -64,7 +64,8 @@ namespace UniversalAutomation
 
         private static Version Parse(string version)
         {
-            return Version.TryParse(version?.Split('-')[0], out var result) ? result : new Version(0, 0);
+            var number = version?.Split('-')[0];
+            return Version.TryParse(number?.Contains('.') == true ? number : number + ".0", out var result) ? result : new Version(0, 0);
         }
 
         private static IEnumerable<string> SubFolders(string folder)

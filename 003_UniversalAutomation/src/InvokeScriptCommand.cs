@@ -99,9 +99,9 @@ namespace UniversalAutomation
             List<JobParameter> jobParameters = new List<JobParameter>();
             if (scriptParameters.Any() == true)
             {
-                // Common parameters such as ErrorAction or Verbose are not in knownParameters. If
-                // the script declares no parameter of the same name, First throws.
-                foreach (var boundParameterName in MyInvocation.BoundParameters.Keys.Where(m => !knownParameters.Contains(m)))
+                // Only the script's own parameters go on; common parameters such as ErrorAction
+                // or Verbose are the cmdlet's.
+                foreach (var boundParameterName in MyInvocation.BoundParameters.Keys.Where(m => !knownParameters.Contains(m) && scriptParameters.Any(s => s.Name == m)))
                 {
                     object boundParameter = MyInvocation.BoundParameters[boundParameterName];
                     // The value is sent as PowerShell CLIXML so the job can rebuild the original

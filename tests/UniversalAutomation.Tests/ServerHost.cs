@@ -59,7 +59,10 @@ namespace UniversalAutomation.Tests
 
         public void Stop()
         {
-            Invoke("Stop-UAServer");
+            using (var client = new HttpClient())
+            {
+                client.DeleteAsync(Url + "/api/v1/alive").Result.EnsureSuccessStatusCode();
+            }
             Assert.True(_process.WaitForExit(30000));
         }
 
@@ -96,7 +99,7 @@ namespace UniversalAutomation.Tests
             var until = DateTime.UtcNow.AddSeconds(seconds);
             while (true)
             {
-                var result = Single<T>(script);
+                var result = (T)Invoke(script).FirstOrDefault()?.BaseObject;
                 if (condition(result) || DateTime.UtcNow > until)
                 {
                     return result;
