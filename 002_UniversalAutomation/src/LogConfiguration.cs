@@ -1,6 +1,7 @@
 using System;
 using Serilog;
 using Serilog.Events;
+using Serilog.Extensions.Hosting;
 
 namespace UniversalAutomation
 {
@@ -17,23 +18,32 @@ namespace UniversalAutomation
                 level = LogEventLevel.Information;
             }
 
-            var configuration = new LoggerConfiguration()
-                .MinimumLevel.Is(level)
-                .WriteTo.Console();
-
-            if (!string.IsNullOrEmpty(settings.LoggingFilePath))
+            LoggerConfiguration Apply(LoggerConfiguration configuration)
             {
-                configuration.WriteTo.File(settings.LoggingFilePath);
+                configuration.MinimumLevel.Is(level).WriteTo.Console();
+
+                if (!string.IsNullOrEmpty(settings.LoggingFilePath))
+                {
+                    configuration.WriteTo.File(settings.LoggingFilePath);
+                }
+
+                if (!string.IsNullOrEmpty(settings.LoggingAzureStorageAccountConnectionString) && !string.IsNullOrEmpty(settings.LoggingAzureStorageContainerName))
+                {
+                    configuration.WriteTo.AzureBlobStorage(settings.LoggingAzureStorageAccountConnectionString, settings.LoggingAzureStorageContainerName);
+                }
+                return configuration;
             }
 
-            if (!string.IsNullOrEmpty(settings.LoggingAzureStorageAccountConnectionString) && !string.IsNullOrEmpty(settings.LoggingAzureStorageContainerName))
+            // The loggers that ASP.NET Core hands out keep the logger they were made from, so the
+            // first one is made reloadable and later settings reload it.
+            if (Log.Logger is ReloadableLogger reloadable)
             {
-                configuration.WriteTo.AzureBlobStorage(settings.LoggingAzureStorageAccountConnectionString, settings.LoggingAzureStorageContainerName);
+                reloadable.Reload(Apply);
             }
-
-            var previous = Log.Logger;
-            Log.Logger = configuration.CreateLogger();
-            (previous as IDisposable)?.Dispose();
+            else
+            {
+                Log.Logger = Apply(new LoggerConfiguration()).CreateBootstrapLogger();
+            }
         }
     }
 }

@@ -22,15 +22,17 @@ namespace UniversalAutomation.Tests
         [Fact]
         public void AScriptRunsWithItsParametersAndVariables()
         {
-            _server.Invoke("New-UAVariable -Name Greeting -Value Hello | Out-Null");
+            _server.Invoke("New-UAVariable -Name Greeting -Value Hello | Out-Null; New-UAVariable -Name Hidden -SecretManager (New-UASecretManager -Name Vault -Get { param($Name) \"kept $Name\" }) | Out-Null");
 
-            var job = Run("param([string]$Name, [int]$Count) Write-Host \"$Greeting $Name\"; Write-Warning 'careful'; Write-Error 'wrong'; [pscustomobject]@{ Name = $Name; Count = $Count * 2 }", "-Name Ada -Count 21 -ErrorAction Continue");
+            var job = Run("param([string]$Name, [int]$Count) Write-Host \"$Greeting $Name\"; Write-Warning $Hidden; Write-Error 'wrong'; Write-Progress -Activity Working -Status Half -PercentComplete 50; [pscustomobject]@{ Name = $Name; Count = $Count * 2 }", "-Name Ada -Count 21 -ErrorAction Continue");
 
             Assert.Equal(JobStatus.Completed, job.Status);
+            Assert.Equal(("Working", "Half", 50), (job.Activity, job.StatusDescription, job.PercentComplete));
+            Assert.NotEqual(0, job.RunspaceId);
             Assert.True(job.EndTime >= job.StartTime && job.StartTime > job.CreatedTime.AddMinutes(-1));
             var output = _server.Many<JobOutput>("Get-UAJobOutput -JobId $args[0]", job.Id);
             Assert.Equal("Hello Ada", output.First().Message);
-            Assert.Contains(output, m => m.Type == JobOutputType.Warning && m.Message == "careful");
+            Assert.Contains(output, m => m.Type == JobOutputType.Warning && m.Message == "kept Hidden");
             Assert.Contains(output, m => m.Type == JobOutputType.Error && m.Message.StartsWith("wrong"));
             var result = _server.Invoke("Get-UAJobPipelineOutput -JobId $args[0]", job.Id).Single();
             Assert.Equal(("Ada", 42), ((string)result.Properties["Name"].Value, (int)result.Properties["Count"].Value));
