@@ -1,26 +1,14 @@
 using System;
-using System.IO;
 using System.Linq;
-using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
 namespace UniversalAutomation.Tests
 {
-    public class ExecutionRuleTests : IDisposable
+    public class ExecutionRuleTests : DatabaseTests
     {
-        private readonly string _path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
-        private readonly LiteDBDatabase _database;
-
         public ExecutionRuleTests()
         {
-            _database = new LiteDBDatabase(_path, NullLogger<LiteDBDatabase>.Instance);
             _database.Seed();
-        }
-
-        public void Dispose()
-        {
-            _database.Dispose();
-            File.Delete(_path);
         }
 
         [Fact]

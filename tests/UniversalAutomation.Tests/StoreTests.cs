@@ -7,12 +7,15 @@ using Xunit;
 
 namespace UniversalAutomation.Tests
 {
-    public class StoreTests : IDisposable
+    /// <summary>
+    /// A LiteDB store in a file of its own for each test.
+    /// </summary>
+    public abstract class DatabaseTests : IDisposable
     {
         private readonly string _path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
-        private readonly LiteDBDatabase _database;
+        protected readonly LiteDBDatabase _database;
 
-        public StoreTests()
+        protected DatabaseTests()
         {
             _database = new LiteDBDatabase(_path, NullLogger<LiteDBDatabase>.Instance);
         }
@@ -22,6 +25,10 @@ namespace UniversalAutomation.Tests
             _database.Dispose();
             File.Delete(_path);
         }
+    }
+
+    public class StoreTests : DatabaseTests
+    {
 
         [Fact]
         public void SeedAddsRootFolderSettingsAndRolesOnce()
