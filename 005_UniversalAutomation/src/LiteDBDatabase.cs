@@ -49,8 +49,13 @@ namespace UniversalAutomation
         {
             _logger = logger;
             _connectionString = connectionString;
-            // Exclusive mode keeps the file locked for the whole life of this object, until
-            // Dispose.
+            // The directory must exist before the database is opened. Direct mode keeps the file
+            // open for the whole life of this object, until Dispose.
+            FileInfo f = new FileInfo(connectionString);
+            if (!f.Directory.Exists)
+            {
+                Directory.CreateDirectory(f.Directory.FullName);
+            }
             _repository = new LiteRepository(
                 new ConnectionString
                 {
@@ -101,15 +106,6 @@ namespace UniversalAutomation
         /// </summary>
         public void Seed()
         {
-            FileInfo f = new FileInfo(_connectionString);
-
-            // The directory must exist before the database is opened; here it is created after the
-            // constructor has already opened the file.
-            if (!f.Directory.Exists)
-            {
-                Directory.CreateDirectory(f.Directory.FullName);
-            }
-
             //Create a root folder
             if (!Folders.Get().Any())
             {

@@ -8,22 +8,22 @@ using Xunit;
 namespace UniversalAutomation.Tests
 {
     /// <summary>
-    /// A LiteDB store in a file of its own for each test.
+    /// A LiteDB store in a new folder of its own for each test.
     /// </summary>
     public abstract class DatabaseTests : IDisposable
     {
-        private readonly string _path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
         protected readonly LiteDBDatabase _database;
 
         protected DatabaseTests()
         {
-            _database = new LiteDBDatabase(_path, NullLogger<LiteDBDatabase>.Instance);
+            _database = new LiteDBDatabase(Path.Combine(_folder, "ua.db"), NullLogger<LiteDBDatabase>.Instance);
         }
 
         public void Dispose()
         {
             _database.Dispose();
-            File.Delete(_path);
+            Directory.Delete(_folder, true);
         }
     }
 
