@@ -70,7 +70,9 @@ namespace UniversalAutomation
             }
             else if (schedule.OneTime.HasValue)
             {
-                var time = new DateTimeOffset(DateTime.SpecifyKind(schedule.OneTime.Value, DateTimeKind.Utc));
+                // A time of no kind is UTC; the store hands times back as local ones.
+                var oneTime = schedule.OneTime.Value;
+                var time = new DateTimeOffset(oneTime.Kind == DateTimeKind.Local ? oneTime.ToUniversalTime() : DateTime.SpecifyKind(oneTime, DateTimeKind.Utc));
                 if (time > DateTimeOffset.UtcNow)
                 {
                     ScheduledJobs[id] = BackgroundJob.Schedule<ExecutionService>(m => m.RunSchedule(scheduleId), time);

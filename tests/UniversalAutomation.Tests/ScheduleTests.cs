@@ -48,23 +48,29 @@ namespace UniversalAutomation.Tests
         }
 
         [Fact]
-        public void AScheduleWrittenIntoTheRepositoryRunsAndSurvivesARestart()
+        public void SchedulesWrittenIntoTheRepositoryRunAndSurviveARestart()
         {
             using var server = new ServerHost();
             server.Invoke("New-UAScript -Name Tock -ScriptBlock { 'tock' } | Out-Null");
             var path = Path.Combine(server.Repository, ".ua", "Tock.Meta.ps1");
-            File.WriteAllText(path, File.ReadAllText(path).Replace("$Schedules = @()", "$Schedules = @()\n$Schedules += [UniversalAutomation.ScheduleInfo]::new(1)"));
+            var once = DateTime.UtcNow.AddSeconds(3).ToString("o");
+            File.WriteAllText(path, File.ReadAllText(path).Replace("$Schedules = @()", $"$Schedules = @()\n$Schedules += [UniversalAutomation.ScheduleInfo]::new(1)\n$Schedules += [UniversalAutomation.ScheduleInfo]::new([DateTime]'{once}', 'UTC')"));
             Git(server.Repository, "commit", "-a", "-m", "Schedule Tock");
 
             server.Invoke("New-UAFolder -Name Trigger | Out-Null");
-            var schedule = server.Single<Schedule>("Get-UASchedule");
-            Assert.Equal((true, TimeSpan.FromSeconds(1)), (schedule.Continuous, schedule.Delay.Value));
+            var schedules = server.Many<Schedule>("Get-UASchedule");
+            var continuous = schedules.Single(m => m.Continuous);
+            var oneTime = schedules.Single(m => m.OneTime.HasValue);
+            Assert.Equal(TimeSpan.FromSeconds(1), continuous.Delay.Value);
+            Assert.StartsWith("Runs once at ", oneTime.Description);
+            Assert.NotNull(server.WaitFor<Job>($"Get-UAJob -Status Completed | ? Notes -eq '{ExecutionService.ScheduleNotes}{oneTime.Id}'", m => m != null, 60));
             server.Stop();
             var restarted = DateTime.UtcNow;
             server.Start();
 
             var job = server.WaitFor<Job>("Get-UAJob -First 1", m => m?.Status == JobStatus.Completed && m.CreatedTime.ToUniversalTime() > restarted, 60);
-            Assert.Equal(ExecutionService.ScheduleNotes + schedule.Id, job?.Notes);
+            Assert.Equal(ExecutionService.ScheduleNotes + continuous.Id, job?.Notes);
+            Assert.Single(JobsOf(server, oneTime));
         }
 
         private static void Git(string folder, params string[] arguments)
