@@ -1,5 +1,3 @@
-using System.Linq;
-
 namespace UniversalAutomation
 {
     /// <summary>
@@ -51,7 +49,7 @@ namespace UniversalAutomation
         {
             var path = FolderSync.GetPath(_database, entity);
             var folder = FolderSync.FindFolder(_database, path);
-            if (folder != null && path.Length > 0 && !_gitService.GetAllFiles().Any(m => m.IsDirectory && m.Path == path))
+            if (folder != null && path.Length > 0 && !_gitService.DirectoryExists(path))
             {
                 Delete(folder);
             }

@@ -28,6 +28,7 @@ namespace UniversalAutomation
         /// </summary>
         IEnumerable<GitChange> GetChangesSinceCommit(string commitId);
         bool FileExists(string path);
+        bool DirectoryExists(string path);
         string GetFileContent(string path);
         string GetFileContentAtCommit(string path, string commitId);
         IEnumerable<ScriptHistory> GetFileHistory(string path);

@@ -10,11 +10,14 @@ using UniversalDashboard.Services;
 
 namespace UniversalDashboard.Cmdlets
 {
-    public abstract class ExtensibleCmdlet : PSCmdlet, IDynamicParameters
+    /// <summary>
+    /// A cmdlet whose DynamicParameters, one dictionary for each cmdlet type, an extension fills.
+    /// </summary>
+    public abstract class ExtensibleCmdlet<T> : PSCmdlet, IDynamicParameters where T : ExtensibleCmdlet<T>
     {
         private RuntimeDefinedParameterDictionary _bound;
 
-        protected abstract RuntimeDefinedParameterDictionary Extensions { get; }
+        public static RuntimeDefinedParameterDictionary DynamicParameters { get; } = new RuntimeDefinedParameterDictionary();
 
         /// <summary>
         /// A copy for each call, so that no value stays behind for the next one.
@@ -22,7 +25,7 @@ namespace UniversalDashboard.Cmdlets
         public object GetDynamicParameters()
         {
             _bound = new RuntimeDefinedParameterDictionary();
-            foreach (var parameter in Extensions.Values)
+            foreach (var parameter in DynamicParameters.Values)
             {
                 _bound.Add(parameter.Name, new RuntimeDefinedParameter(parameter.Name, parameter.ParameterType, parameter.Attributes));
             }
@@ -39,12 +42,8 @@ namespace UniversalDashboard.Cmdlets
     }
 
     [Cmdlet(VerbsCommon.New, "UDPage")]
-    public class NewPageCommand : ExtensibleCmdlet
+    public class NewPageCommand : ExtensibleCmdlet<NewPageCommand>
     {
-        public static RuntimeDefinedParameterDictionary DynamicParameters { get; } = new RuntimeDefinedParameterDictionary();
-
-        protected override RuntimeDefinedParameterDictionary Extensions => DynamicParameters;
-
         [Parameter(Mandatory = true)]
         public string Name { get; set; }
 
@@ -60,12 +59,8 @@ namespace UniversalDashboard.Cmdlets
     }
 
     [Cmdlet(VerbsCommon.New, "UDEndpoint")]
-    public class NewEndpointCommand : ExtensibleCmdlet
+    public class NewEndpointCommand : ExtensibleCmdlet<NewEndpointCommand>
     {
-        public static RuntimeDefinedParameterDictionary DynamicParameters { get; } = new RuntimeDefinedParameterDictionary();
-
-        protected override RuntimeDefinedParameterDictionary Extensions => DynamicParameters;
-
         [Parameter(Mandatory = true)]
         public string Id { get; set; }
 
@@ -81,12 +76,8 @@ namespace UniversalDashboard.Cmdlets
     }
 
     [Cmdlet(VerbsCommon.New, "UDDashboard")]
-    public class NewDashboardCommand : ExtensibleCmdlet
+    public class NewDashboardCommand : ExtensibleCmdlet<NewDashboardCommand>
     {
-        public static RuntimeDefinedParameterDictionary DynamicParameters { get; } = new RuntimeDefinedParameterDictionary();
-
-        protected override RuntimeDefinedParameterDictionary Extensions => DynamicParameters;
-
         [Parameter]
         public string Title { get; set; }
 
@@ -105,12 +96,8 @@ namespace UniversalDashboard.Cmdlets
     /// Starts the host on the given address and port (0 takes a free one) and writes it.
     /// </summary>
     [Cmdlet(VerbsLifecycle.Start, "UDRestApi")]
-    public class StartRestApiCommand : ExtensibleCmdlet
+    public class StartRestApiCommand : ExtensibleCmdlet<StartRestApiCommand>
     {
-        public static RuntimeDefinedParameterDictionary DynamicParameters { get; } = new RuntimeDefinedParameterDictionary();
-
-        protected override RuntimeDefinedParameterDictionary Extensions => DynamicParameters;
-
         [Parameter]
         public Dashboard Dashboard { get; set; }
 

@@ -132,6 +132,12 @@ namespace UniversalAutomation.Git
             return repo.Head.Tip?[Normalize(path)]?.TargetType == TreeEntryTargetType.Blob;
         }
 
+        public bool DirectoryExists(string path)
+        {
+            using var repo = new Repository(_path);
+            return repo.Head.Tip?[Normalize(path)]?.TargetType == TreeEntryTargetType.Tree;
+        }
+
         public string GetFileContent(string path)
         {
             using var repo = new Repository(_path);
