@@ -25,7 +25,7 @@ namespace UniversalAutomation
         {
             if (context.ActionContext.ActionDescriptor is ControllerActionDescriptor action)
             {
-                var filter = new RoleFilter(ServerControllers.Contains(action.ControllerName), action.ActionName == "Grant");
+                var filter = new RoleFilter(ServerControllers.Contains(action.ControllerName), action.ActionName == "Grant" || action.ControllerName == "AppToken");
                 context.Results.Add(new FilterItem(new FilterDescriptor(filter, FilterScope.Global), filter) { IsReusable = true });
             }
         }

@@ -48,8 +48,8 @@ namespace UniversalAutomation
         }
 
         /// <summary>
-        /// The newest stored version whose number starts with the specifier, else the newest one
-        /// that is not older than it; with no specifier, the newest of all.
+        /// The newest stored version whose number starts with the specifier, else, for a number,
+        /// the newest one that is not older than it; with no specifier, the newest of all.
         /// </summary>
         public PowerShellVersion GetPowerShellVersion(string specifier)
         {
@@ -59,13 +59,13 @@ namespace UniversalAutomation
                 return versions.FirstOrDefault();
             }
             return versions.FirstOrDefault(m => m.Version == specifier || m.Version.StartsWith(specifier + "."))
-                ?? versions.FirstOrDefault(m => Parse(m.Version) >= Parse(specifier));
+                ?? versions.FirstOrDefault(m => Parse(specifier) != null && Parse(m.Version) >= Parse(specifier));
         }
 
         private static Version Parse(string version)
         {
             var number = version?.Split('-')[0];
-            return Version.TryParse(number?.Contains('.') == true ? number : number + ".0", out var result) ? result : new Version(0, 0);
+            return Version.TryParse(number?.Contains('.') == true ? number : number + ".0", out var result) ? result : null;
         }
 
         private static IEnumerable<string> SubFolders(string folder)

@@ -29,7 +29,7 @@ namespace UniversalAutomation
         [Parameter]
         public string Content { get; set; }
 
-        [Parameter(Mandatory = false, ParameterSetName =ScriptBlockParameterSet)]
+        [Parameter]
         public ScriptBlock ScriptBlock { get; set; }
 
         [Parameter]

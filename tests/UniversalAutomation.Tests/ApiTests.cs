@@ -46,7 +46,7 @@ namespace UniversalAutomation.Tests
             Assert.Equal(new[] { "Report.ps1" }, _server.Many<Script>("Get-UAScript -Tag (Get-UATag -Name Reports)").Select(m => m.Name));
             Assert.Contains("$ScriptInfo.Tags = @('Reports')", ReadFile(".ua/Daily/Report.Meta.ps1"));
 
-            _server.Invoke("Set-UAScript -Id $args[0] -Content ' param([string]$Name) $Name ' -Status Published -Notes 'takes a name'", script.Id);
+            _server.Invoke("Set-UAScript -Id $args[0] -Content 'replaced' -ScriptBlock { param([string]$Name) $Name } -Status Published -Notes 'takes a name'", script.Id);
 
             var changed = _server.Single<Script>("Get-UAScript -Name Report.ps1");
             Assert.Equal(ScriptStatus.Published, changed.Status);
@@ -69,10 +69,10 @@ namespace UniversalAutomation.Tests
 
             _server.Invoke("$s = Get-UAScript -Name Tagged.ps1; Add-UAScriptTag -Script $s -Tag (Get-UATag -Name Red); Add-UAScriptTag -Script $s -Tag (Get-UATag -Name Blue)");
             var both = _server.Many<Tag>("Get-UAScriptTag -Script (Get-UAScript -Name Tagged.ps1)").Select(m => m.Name);
-            _server.Invoke("Remove-UAScriptTag -Script (Get-UAScript -Name Tagged.ps1) -Tag (Get-UATag -Name Red)");
+            _server.Invoke("Remove-UAScriptTag -Script (Get-UAScript -Name Tagged.ps1) -Tag (Get-UATag -Name Red); Set-UATag -Tag (Get-UATag -Name Blue) -Name Navy");
 
             Assert.Equal(new[] { "Red", "Blue" }, both);
-            Assert.Equal(new[] { "Blue" }, _server.Many<Tag>("Get-UAScriptTag -Script (Get-UAScript -Name Tagged.ps1)").Select(m => m.Name));
+            Assert.Equal(new[] { "Navy" }, _server.Many<Tag>("Get-UAScriptTag -Script (Get-UAScript -Name Tagged.ps1)").Select(m => m.Name));
         }
 
         [Fact]
@@ -86,13 +86,13 @@ namespace UniversalAutomation.Tests
                 New-UAVariable -Name Hidden -SecretManager $manager | Out-Null
                 Set-UAVariable -Variable (Get-UAVariable -Name Plain) -Value changed
                 Remove-UAVariable -Variable (Get-UAVariable -Name Other)
-                Set-UASecretManager -SecretManager (Get-UASecretManager | ? Name -eq Vault) -Description 'the vault'
+                Set-UASecretManager -SecretManager (Get-UASecretManager | ? Name -eq Vault) -Name Safe -Description 'the vault'
                 Get-UASecretManager | ? Name -eq Spare | Remove-UASecretManager");
 
             Assert.Contains("already exists", Assert.ThrowsAny<Exception>(() => _server.Invoke("New-UAVariable -Name Plain")).Message);
-            Assert.Equal(new[] { "Plain=changed", "Hidden=:Vault" }, _server.Many<Variable>("Get-UAVariable").Select(m => $"{m.Name}={m.Value}" + (m.Secret ? ":" + m.SecretManager.Name : "")));
-            Assert.Equal(new[] { "Vault:the vault" }, _server.Many<SecretManager>("Get-UASecretManager").Select(m => m.Name + ":" + m.Description));
-            Assert.Equal(new[] { "[UniversalAutomation.VariableInfo]::new('Hidden','Vault', $true)", "[UniversalAutomation.VariableInfo]::new('Plain','changed')" },
+            Assert.Equal(new[] { "Plain=changed", "Hidden=:Safe" }, _server.Many<Variable>("Get-UAVariable").Select(m => $"{m.Name}={m.Value}" + (m.Secret ? ":" + m.SecretManager.Name : "")));
+            Assert.Equal(new[] { "Safe:the vault" }, _server.Many<SecretManager>("Get-UASecretManager").Select(m => m.Name + ":" + m.Description));
+            Assert.Equal(new[] { "[UniversalAutomation.VariableInfo]::new('Plain','changed')", "[UniversalAutomation.VariableInfo]::new('Hidden','Safe', $true)" },
                 ReadFile(".ua/variables.ps1").Split('\n', StringSplitOptions.RemoveEmptyEntries));
         }
 

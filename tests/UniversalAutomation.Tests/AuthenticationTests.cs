@@ -32,7 +32,7 @@ namespace UniversalAutomation.Tests
             Assert.Equal(("Administrator", "System"), (admin.Role, admin.Identity.Name));
             Assert.Equal(("Operator", "olga"), (operatorToken.Role, operatorToken.Identity.Name));
             Assert.Equal("401", Try("Get-UATag", string.Empty));
-            Assert.Equal(new[] { "allowed", "403", "403" }, new[] { Try("Get-UATag", reader.Token), Try("New-UATag -Name ByReader", reader.Token), Try("Invoke-UAScript -Script (Get-UAScript -Name Run.ps1)", reader.Token) });
+            Assert.Equal(new[] { "allowed", "403", "403", "403" }, new[] { Try("Get-UATag", reader.Token), Try("Get-UAAppToken", reader.Token), Try("New-UATag -Name ByReader", reader.Token), Try("Invoke-UAScript -Script (Get-UAScript -Name Run.ps1)", reader.Token) });
             Assert.Equal(new[] { "allowed", "allowed", "403" }, new[] { Try("New-UATag -Name ByOperator", operatorToken.Token), Try("Get-UASetting", operatorToken.Token), Try("Set-UASetting -Settings (Get-UASetting)", operatorToken.Token) });
             Assert.Equal("Reader", server.Single<Identity>(As(admin.Token) + "Get-UAIdentity -Name reader").Role.Name);
 

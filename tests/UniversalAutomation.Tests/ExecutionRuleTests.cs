@@ -49,6 +49,7 @@ namespace UniversalAutomation.Tests
             Assert.Equal(new[] { "7.6.10", "7.6.10", "7.4.6", "5.1", "7.6.10" },
                 new[] { null, "7", "7.4", "5", "6" }.Select(m => resolver.GetPowerShellVersion(m).Version));
             Assert.Null(resolver.GetPowerShellVersion("8"));
+            Assert.Null(resolver.GetPowerShellVersion("NoSuchShell"));
             Assert.Contains(new PowerShellResolver(_database).GetInstalledVersions(), m => m.Version.StartsWith("7.") && m.Arguments.Contains("-NoProfile"));
         }
     }

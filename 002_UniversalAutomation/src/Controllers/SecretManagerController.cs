@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.AspNetCore.Mvc;
 
 namespace UniversalAutomation.Controllers
@@ -7,10 +8,12 @@ namespace UniversalAutomation.Controllers
     public class SecretManagerController : Controller
     {
         private readonly IDatabase _database;
+        private readonly IGitSyncService _gitSyncService;
 
-        public SecretManagerController(IDatabase database)
+        public SecretManagerController(IDatabase database, IGitSyncService gitSyncService)
         {
             _database = database;
+            _gitSyncService = gitSyncService;
         }
 
         [HttpGet("SecretManager")]
@@ -26,6 +29,11 @@ namespace UniversalAutomation.Controllers
         public SecretManager Put([FromBody] SecretManager secretManager)
         {
             _database.SecretManagers.Update(secretManager);
+            // .ua/variables.ps1 names a secret variable's manager, so its variables are written again.
+            foreach (var variable in _database.Variables.Where(m => m.SecretManager.Id == secretManager.Id).ToArray())
+            {
+                _gitSyncService.Set(variable);
+            }
             return secretManager;
         }
 

@@ -43,12 +43,23 @@ namespace UniversalAutomation.Controllers
             {
                 return NotFound();
             }
+            // A new name replaces the tag, so its scripts are untagged first and tagged again after.
+            var scriptTags = current.Name != tag.Name ? _database.ScriptTags.Where(m => m.Tag.Id == current.Id).ToArray() : new ScriptTag[0];
+            foreach (var scriptTag in scriptTags)
+            {
+                _gitSyncService.Remove(scriptTag);
+            }
             if (current.Name != tag.Name)
             {
                 _gitSyncService.Remove(current);
             }
             _gitSyncService.Set(tag);
-            return Get(tag.Name);
+            var renamed = Get(tag.Name);
+            foreach (var scriptTag in scriptTags)
+            {
+                _gitSyncService.Set(new ScriptTag { Script = scriptTag.Script, Tag = renamed });
+            }
+            return renamed;
         }
 
         [HttpDelete("Tag/{id:long}")]
