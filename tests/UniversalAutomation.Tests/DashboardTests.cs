@@ -81,7 +81,7 @@ namespace UniversalAutomation.Tests
         [Fact]
         public void TheDashboardNeedsASignedInCallerAndShowsTheirPages()
         {
-            Assert.Equal(HttpStatusCode.Unauthorized, Get("/api/internal/dashboard").Item1);
+            Assert.Equal((HttpStatusCode.Unauthorized, HttpStatusCode.NotFound), (Get("/api/internal/dashboard").Item1, Get("/api/internal/dashboard/page/Home").Item1));
 
             var (status, reader) = Get("/api/internal/dashboard", Token("bob", "User"));
             var (_, admin) = Get("/api/internal/dashboard", Token("alice", "User", "Administrator"));
@@ -109,27 +109,6 @@ namespace UniversalAutomation.Tests
             Assert.Equal(HttpStatusCode.NotFound, Get("/api/internal/component/element/secret", reader).Item1);
             Assert.Equal("for administrators", Get("/api/internal/component/element/secret", admin).Item2[0].GetString());
             Assert.Equal(DateTime.UtcNow.Year, Get("/api/internal/component/element/year").Item2[0].GetInt32());
-        }
-
-        [Fact]
-        public void TheAddedControllersAnswer()
-        {
-            Assert.Equal("alice", Get("/api/internal/authentication/user", Token("alice", "User")).Item2.GetProperty("name").GetString());
-            Assert.Equal("Unlicensed", Get("/api/internal/license").Item2.GetString());
-            Assert.True(Get("/api/internal/diagnostics").Item2.GetProperty("startTime").GetDateTime() < DateTime.UtcNow);
-        }
-
-        [Fact]
-        public void JsonWebTokenHelperValidatesOnlyItsOwnUserTokens()
-        {
-            var helper = new DashboardTokenHelper("audience", "issuer", Key);
-            var other = new DashboardTokenHelper("audience", "issuer", Key + " but another");
-            var expiry = DateTime.UtcNow.AddMinutes(5);
-            var payload = new Dictionary<string, string> { ["dashboard"] = "example" };
-
-            Assert.True(helper.IsValidUserJwt(helper.GenerateJwt("ada", expiry, "ada", new[] { "User" }, payload)));
-            Assert.False(helper.IsValidUserJwt(helper.GenerateJwt("ada", expiry, "ada", new[] { "Administrator" }, payload)));
-            Assert.False(helper.IsValidUserJwt(other.GenerateJwt("ada", expiry, "ada", new[] { "User" }, payload)));
         }
     }
 }

@@ -75,7 +75,7 @@ namespace UniversalDashboard.Enterprise
 
         protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, PageAuthorizationRequirement requirement, Page resource)
         {
-            if (_dashboardService.DashboardOptions.Allows(resource.Properties, context.User))
+            if (!_dashboardService.Dashboard.RequiresSignIn(context.User) && _dashboardService.DashboardOptions.Allows(resource.Properties, context.User))
             {
                 context.Succeed(requirement);
             }
@@ -84,7 +84,7 @@ namespace UniversalDashboard.Enterprise
     }
 
     /// <summary>
-    /// The same for an endpoint; a public one is allowed to all.
+    /// The same for an endpoint; a public one is allowed to all, signed in or not.
     /// </summary>
     public class EndpointAuthorizationHandler : AuthorizationHandler<PageAuthorizationRequirement, Endpoint>
     {
@@ -97,7 +97,8 @@ namespace UniversalDashboard.Enterprise
 
         protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, PageAuthorizationRequirement requirement, Endpoint resource)
         {
-            if (DashboardExtensions.Read<bool>(resource.Properties, "Public") || _dashboardService.DashboardOptions.Allows(resource.Properties, context.User))
+            if (DashboardExtensions.Read<bool>(resource.Properties, "Public")
+                || (!_dashboardService.Dashboard.RequiresSignIn(context.User) && _dashboardService.DashboardOptions.Allows(resource.Properties, context.User)))
             {
                 context.Succeed(requirement);
             }

@@ -71,6 +71,15 @@ namespace UniversalDashboard.Enterprise
     {
         public static LoginPage GetLoginPage(this Dashboard dashboard) => Read<LoginPage>(dashboard.Properties, "LoginPage");
 
+        /// <summary>
+        /// A dashboard whose login page has an authentication method is for signed-in users.
+        /// </summary>
+        public static bool RequiresSignIn(this Dashboard dashboard, ClaimsPrincipal user)
+        {
+            var loginPage = dashboard.GetLoginPage();
+            return loginPage != null && loginPage.AuthenticationMethod?.Any() == true && user?.Identity?.IsAuthenticated == false;
+        }
+
         public static bool GetAdminMode(this Dashboard dashboard) => Read<bool>(dashboard.Properties, "AdminMode");
 
         public static AuthenticationMethod[] GetRestAuthentication(this DashboardOptions options) => Read<AuthenticationMethod[]>(options.Properties, "AuthenticationMethod");
