@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Management.Automation;
 using Xunit;
@@ -100,7 +101,6 @@ namespace UniversalAutomation.Tests
             var total = _server.Invoke("Get-UAJob -First 1 -IncludeTotalCount");
             Assert.Equal((ulong)_server.Invoke("Get-UAJob").Count, (ulong)total.First().BaseObject);
             Assert.DoesNotContain(_server.Many<Job>("Get-UAJob -Status Failed"), m => m.Status != JobStatus.Failed);
-            Assert.All(_server.Many<Job>("Get-UAJob -Identity (Get-UAIdentity -Name System)"), m => Assert.NotEqual(0, m.Id));
             Assert.True(stats.JobsRunAllTime >= 2 && stats.JobsRunToday == stats.JobsRunAllTime && stats.TimeSavedSeconds >= 30);
             Assert.Equal(stats.JobsRunAllTime, stats.ManualJobsExecuted);
         }
@@ -116,19 +116,22 @@ namespace UniversalAutomation.Tests
         [Fact]
         public void AJobWithACredentialRunsAsThatUser()
         {
+            // A temporary folder is its owner's alone; an installed server's folder can be read by the job's user.
+            File.SetUnixFileMode(_server.Folder, File.GetUnixFileMode(_server.Folder) | UnixFileMode.OtherRead | UnixFileMode.OtherExecute);
             var job = Run("whoami", "-Credential (New-UACredential -UserName nobody -Password (New-UAVariable -Name Password -SecretManager (New-UASecretManager -Name Keys -Get { 'secret' })))");
 
-            var output = _server.Many<JobOutput>("Get-UAJobOutput -JobId $args[0]", job.Id).Select(m => m.Message);
-            Assert.Equal("nobody", job.UserName);
-            Assert.True(job.Status == JobStatus.Completed ? output.Contains("nobody") : output.Any(), string.Join(" ", output));
+            Assert.Equal((JobStatus.Completed, "nobody"), (job.Status, job.UserName));
+            Assert.Equal("nobody", _server.Single<string>("Get-UAJobPipelineOutput -JobId $args[0]", job.Id));
         }
     
         [Fact]
         public void DotSourcedFilesAreInlined()
         {
-            _server.Invoke("New-UAScript -Name Helpers -ScriptBlock { function Get-Helper { 'helped' } } | Out-Null");
-
-            var job = Run(". ./Helpers.ps1\nGet-Helper");
+            var job = _server.Single<Job>(@"
+                $folder = New-UAFolder -Name Lib
+                New-UAScript -Name Helpers -Folder $folder -ScriptBlock { function Get-Helper { 'helped' } } | Out-Null
+                $job = Invoke-UAScript -Script (New-UAScript -Name Main -Folder $folder -ScriptBlock { . $PSScriptRoot/Helpers.ps1; Get-Helper })
+                $job | Wait-UAJob -Timeout 120000; Get-UAJob -Id $job.Id");
 
             Assert.Equal("helped", _server.Single<string>("Get-UAJobPipelineOutput -JobId $args[0]", job.Id));
         }

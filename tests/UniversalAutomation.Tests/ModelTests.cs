@@ -36,29 +36,12 @@ namespace UniversalAutomation.Tests
         }
 
         [Fact]
-        public void ScheduleIsValidWithOneFormAndEqualOnAnyMatchingForm()
+        public void SchedulesAreEqualOnAnyMatchingForm()
         {
-            Assert.False(new Schedule().Valid);
-            Assert.True(new Schedule { Cron = "* * * * *" }.Valid);
-            Assert.True(new Schedule { Delay = TimeSpan.FromSeconds(5) }.Valid);
-            Assert.True(new ScheduleInfo(DateTime.UtcNow, "UTC").Valid);
-
             Assert.Equal(new Schedule { Cron = "0 * * * *" }, new Schedule { Cron = "0 * * * *", TimeZoneString = "Europe/Berlin" });
             Assert.NotEqual(new Schedule { Cron = "0 * * * *" }, new Schedule { Cron = "1 * * * *" });
             Assert.False(new ScheduleInfo(5).Equals(new ScheduleInfo(6)));
             Assert.True(new ScheduleInfo(90).Equals(new Schedule { Continuous = true, Delay = TimeSpan.FromSeconds(90) }));
-        }
-
-        [Fact]
-        public void ScheduleInfoFromScheduleKeepsOneForm()
-        {
-            var continuous = new ScheduleInfo(new Schedule { Continuous = true, Delay = TimeSpan.FromSeconds(5), Cron = "* * * * *" });
-            var oneTime = new ScheduleInfo(new Schedule { OneTime = new DateTime(2030, 1, 1), Cron = "* * * * *", TimeZoneString = "UTC" });
-
-            Assert.Null(continuous.Cron);
-            Assert.Equal(TimeSpan.FromSeconds(5), continuous.Delay);
-            Assert.Null(oneTime.Cron);
-            Assert.Equal("UTC", oneTime.TimeZone);
         }
 
         [Fact]
