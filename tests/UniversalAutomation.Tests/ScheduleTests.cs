@@ -53,7 +53,7 @@ namespace UniversalAutomation.Tests
             using var server = new ServerHost();
             server.Invoke("New-UAScript -Name Tock -ScriptBlock { 'tock' } | Out-Null");
             var path = Path.Combine(server.Repository, ".ua", "Tock.Meta.ps1");
-            var once = DateTime.UtcNow.AddSeconds(3).ToString("o");
+            var once = DateTime.UtcNow.AddSeconds(10).ToString("o");
             File.WriteAllText(path, File.ReadAllText(path).Replace("$Schedules = @()", $"$Schedules = @()\n$Schedules += [UniversalAutomation.ScheduleInfo]::new(1)\n$Schedules += [UniversalAutomation.ScheduleInfo]::new([DateTime]'{once}', 'UTC')"));
             Git(server.Repository, "commit", "-a", "-m", "Schedule Tock");
 
