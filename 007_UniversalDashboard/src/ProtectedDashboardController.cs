@@ -48,7 +48,7 @@ namespace UniversalDashboard
 			var dashboard = new EnterpriseDashboard(_dashboard);
 
             var loginPage = dashboard.GetLoginPage();
-            if(loginPage != null && loginPage.AuthenticationMethod?.Any() == true && HttpContext.User?.Identity?.IsAuthenticated == false)
+            if(dashboard.RequiresSignIn(HttpContext.User))
             {
                 return Unauthorized();
             }
