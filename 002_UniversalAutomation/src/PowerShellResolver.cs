@@ -58,8 +58,9 @@ namespace UniversalAutomation
             {
                 return versions.FirstOrDefault();
             }
+            var number = Parse(specifier);
             return versions.FirstOrDefault(m => m.Version == specifier || m.Version.StartsWith(specifier + "."))
-                ?? versions.FirstOrDefault(m => Parse(specifier) != null && Parse(m.Version) >= Parse(specifier));
+                ?? (number == null ? null : versions.FirstOrDefault(m => Parse(m.Version) >= number));
         }
 
         private static Version Parse(string version)

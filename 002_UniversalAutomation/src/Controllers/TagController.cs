@@ -44,13 +44,14 @@ namespace UniversalAutomation.Controllers
                 return NotFound();
             }
             // A new name replaces the tag, so its scripts are untagged first and tagged again after.
-            var scriptTags = current.Name != tag.Name ? _database.ScriptTags.Where(m => m.Tag.Id == current.Id).ToArray() : new ScriptTag[0];
-            foreach (var scriptTag in scriptTags)
-            {
-                _gitSyncService.Remove(scriptTag);
-            }
+            var scriptTags = new ScriptTag[0];
             if (current.Name != tag.Name)
             {
+                scriptTags = _database.ScriptTags.Where(m => m.Tag.Id == current.Id).ToArray();
+                foreach (var scriptTag in scriptTags)
+                {
+                    _gitSyncService.Remove(scriptTag);
+                }
                 _gitSyncService.Remove(current);
             }
             _gitSyncService.Set(tag);
