@@ -27,7 +27,7 @@ namespace UniversalAutomation.Tests
             Assert.Contains("[UniversalAutomation.ScheduleInfo]::new('* * * * *', 'Europe/Berlin')", metadata);
             Assert.Contains("[UniversalAutomation.ScheduleInfo]::new(5)", metadata);
 
-            var deadline = DateTime.UtcNow.AddSeconds(100);
+            var deadline = DateTime.UtcNow.AddSeconds(150);
             while ((JobsOf(server, cron).Length < 1 || JobsOf(server, continuous).Count(m => m.Status == JobStatus.Completed) < 2) && DateTime.UtcNow < deadline)
             {
                 System.Threading.Thread.Sleep(1000);
@@ -63,12 +63,14 @@ namespace UniversalAutomation.Tests
             var oneTime = schedules.Single(m => m.OneTime.HasValue);
             Assert.Equal(TimeSpan.FromSeconds(1), continuous.Delay.Value);
             Assert.StartsWith("Runs once at ", oneTime.Description);
-            Assert.NotNull(server.WaitFor<Job>($"Get-UAJob -Status Completed | ? Notes -eq '{ExecutionService.ScheduleNotes}{oneTime.Id}'", m => m != null, 60));
+            // Hangfire polls its schedule and its workers poll their queue, each every 15 s.
+            var ran = server.WaitFor<Job>($"Get-UAJob | ? Notes -eq '{ExecutionService.ScheduleNotes}{oneTime.Id}'", m => m?.Status == JobStatus.Completed || m?.Status == JobStatus.Failed, 120);
+            Assert.Equal(JobStatus.Completed, ran?.Status);
             server.Stop();
             var restarted = DateTime.UtcNow;
             server.Start();
 
-            var job = server.WaitFor<Job>("Get-UAJob -First 1", m => m?.Status == JobStatus.Completed && m.CreatedTime.ToUniversalTime() > restarted, 60);
+            var job = server.WaitFor<Job>("Get-UAJob -First 1", m => m?.Status == JobStatus.Completed && m.CreatedTime.ToUniversalTime() > restarted, 120);
             Assert.Equal(ExecutionService.ScheduleNotes + continuous.Id, job?.Notes);
             Assert.Single(JobsOf(server, oneTime));
         }
