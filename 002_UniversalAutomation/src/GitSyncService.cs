@@ -138,8 +138,9 @@ namespace UniversalAutomation
                 return;
             }
 
-            // find the last commit we saved into our DB to know where to diff from
-            var lastStatus = _database.GitStatus.Get().OrderByDescending(m => m.Timestamp).FirstOrDefault();
+            // find the last commit we applied without failure to know where to diff from, so a
+            // failed commit's changes are applied again with the next one
+            var lastStatus = _database.GitStatus.Get().Where(m => m.Result == GitStatusResult.Success).OrderByDescending(m => m.Timestamp).FirstOrDefault();
 
             var newStatus = new GitStatus();
             newStatus.Timestamp = DateTime.UtcNow;
@@ -197,8 +198,8 @@ namespace UniversalAutomation
             var removeDateTime = DateTime.UtcNow.AddDays(-1);
             // The rows are materialised before deleting, so the query is not enumerated while rows
             // are removed. The cutoff is 24 hours before now in UTC; a run at 10:00 removes rows
-            // older than 10:00 the previous day.
-            var oldStatuses = _database.GitStatus.Where(m => m.Timestamp < removeDateTime).ToList();
+            // older than 10:00 the previous day. The row diffed from stays.
+            var oldStatuses = _database.GitStatus.Where(m => m.Timestamp < removeDateTime).ToList().Where(m => m.Id != lastStatus?.Id);
             foreach(var old in oldStatuses)
             {
                 _database.GitStatus.Delete(old);

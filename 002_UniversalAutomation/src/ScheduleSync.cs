@@ -122,7 +122,7 @@ namespace UniversalAutomation
             {
                 // Rebuilds the script path from the metadata path by dropping the leading ".ua"
                 // segment and restoring the ".ps1" suffix.
-                var scriptPath = Path.Combine(change.Path.Split('/').Skip(1).ToArray()).Replace(".Meta.ps1", ".ps1");
+                var scriptPath = string.Join("/", change.Path.Split('/').Skip(1)).Replace(".Meta.ps1", ".ps1");
                 var script = _database.Scripts.Where(m => m.FullPath == scriptPath).FirstOrDefault();
                 if (script == null)
                 {

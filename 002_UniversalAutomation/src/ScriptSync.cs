@@ -68,8 +68,10 @@ namespace UniversalAutomation {
             _logger.LogDebug("Syncing script...");
 
             var author = _identityService.GetOrCreateIdentity(change.Committer);
+            // A commit applied again after a failed sync updates the script it added before.
+            var type = change.Type == ChangeType.Added && _database.Scripts.Where(m => m.FullPath == change.Path).Exists() ? ChangeType.Modified : change.Type;
 
-            if (change.Type == ChangeType.Added || change.Type == ChangeType.Copied) {
+            if (type == ChangeType.Added || type == ChangeType.Copied) {
                 // The folder walk starts from the folder with id 1, and any script whose folders
                 // are not found is filed under it.
                 var folderId = 1;
@@ -116,7 +118,7 @@ namespace UniversalAutomation {
                 
             }
 
-            if (change.Type == ChangeType.Deleted) {
+            if (type == ChangeType.Deleted) {
                 var script = _database.Scripts.Where(m => m.FullPath == change.Path).FirstOrDefault();
 
                 if (script == null) {
@@ -135,7 +137,7 @@ namespace UniversalAutomation {
                 }
             }
 
-            if (change.Type == ChangeType.Modified) {
+            if (type == ChangeType.Modified) {
                 var script = _database.Scripts.Where(m => m.FullPath == change.Path).FirstOrDefault();
 
                 if (script == null) {

@@ -45,14 +45,15 @@ namespace UniversalAutomation
                 return;
             }
             var path = Path.Combine(".ua", script.FullPath.Replace(".ps1", ".Meta.ps1"));
-            // When there is no metadata file, an empty one is written with only the tag list, so
-            // removing a tag can create the file.
-            var scriptInfo = new ScriptInfo();
-            if (_gitService.FileExists(path))
+            // As in Set, with no metadata file the tag is not recorded in the repository, so there
+            // is nothing to remove.
+            if (!_gitService.FileExists(path))
             {
-                var content = _gitService.GetFileContent(path);
-                scriptInfo = _scriptMetadataSerializer.Deserialize(content);
+                _logger.LogInformation("Path does not exist. " + path);
+                return;
             }
+            var content = _gitService.GetFileContent(path);
+            var scriptInfo = _scriptMetadataSerializer.Deserialize(content);
             // Tag names are compared ignoring case, which is the same rule the duplicate check in
             // Set uses.
             scriptInfo.Tags = scriptInfo.Tags.Where(m=>!m.Equals(tag.Name, System.StringComparison.OrdinalIgnoreCase)).ToArray();
@@ -113,9 +114,9 @@ namespace UniversalAutomation
 
             if (change.Type == ChangeType.Deleted)
             {
-                // The path is split on the platform separator and no ".ps1" suffix is restored, so
-                // this lookup differs from the one in the schedule sync.
-                var scriptPath = Path.Combine(change.Path.Split(Path.DirectorySeparatorChar).Skip(1).ToArray());
+                // Rebuilds the script path from the metadata path by dropping the leading ".ua"
+                // segment and restoring the ".ps1" suffix.
+                var scriptPath = string.Join("/", change.Path.Split('/').Skip(1)).Replace(".Meta.ps1", ".ps1");
                 var script = _database.Scripts.Where(m => m.FullPath == scriptPath).FirstOrDefault();
                 if (script == null)
                 {

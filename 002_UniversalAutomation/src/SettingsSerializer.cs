@@ -7,7 +7,7 @@ namespace UniversalAutomation
 {
     /// <summary>
     /// Settings as a PowerShell script that builds the Settings object, one assignment a property;
-    /// the script is read back by running it.
+    /// the script is read back from its syntax tree.
     /// </summary>
     public class SettingsSerializer : ISettingsSerializer
     {
@@ -25,18 +25,7 @@ namespace UniversalAutomation
 
         public Settings Deserialize(string value)
         {
-            using (var powerShellInstance = PowerShell.Create())
-            {
-                powerShellInstance.AddScript(value);
-                var settings = powerShellInstance.Invoke<Settings>();
-
-                if (powerShellInstance.HadErrors)
-                {
-                    throw new Exception("Failed to read settings. " + powerShellInstance.Streams.Error[0]);
-                }
-
-                return settings.FirstOrDefault();
-            }
+            return DataScriptReader.Read<Settings>(value).FirstOrDefault();
         }
 
         private static string ToLiteral(object value)

@@ -140,10 +140,9 @@ namespace UniversalAutomation
             services.AddCors(options => options.AddPolicy("CorsPolicy",
             builder =>
             {
-                builder.SetIsOriginAllowed(origin => true)
+                builder.AllowAnyOrigin()
                     .AllowAnyMethod()
-                    .AllowAnyHeader()
-                    .AllowCredentials();
+                    .AllowAnyHeader();
             }));
             services.AddMvc(options => options.EnableEndpointRouting = false)
                 .AddNewtonsoftJson(options => options.SerializerSettings.ReferenceLoopHandling = Newtonsoft.Json.ReferenceLoopHandling.Ignore);
@@ -198,7 +197,7 @@ namespace UniversalAutomation
             });
             RecurringJob.AddOrUpdate<GitSyncService>(x => x.Sync(), "*/1 * * * *");
             BackgroundJob.Enqueue<JobScheduler>(x => x.Schedule());
-            RecurringJob.AddOrUpdate<GroomService>(x => x.Groom(), "*/59 * * * *");
+            RecurringJob.AddOrUpdate<GroomService>(x => x.Groom(), "0 * * * *");
         }
     }
 }

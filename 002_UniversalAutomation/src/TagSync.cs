@@ -9,7 +9,7 @@ namespace UniversalAutomation
 {
     /// <summary>
     /// Keeps every tag in ".ua/tags.ps1" as a PowerShell script with one constructor call per tag;
-    /// the file is read back by running it.
+    /// the file is read back from its syntax tree.
     /// </summary>
     public class TagSync : EntitySync<Tag>
     {
@@ -57,13 +57,9 @@ namespace UniversalAutomation
 
         private IEnumerable<Tag> Deserialize(string content)
         {
-            // Reading the file runs its contents as a PowerShell script and keeps the Tag objects
-            // it returns.
-            using (var pwshInvoke = PowerShell.Create())
-            {
-                pwshInvoke.AddScript(content);
-                return pwshInvoke.Invoke<Tag>();
-            }
+            // Reading the file keeps the Tag objects its constructor calls describe; nothing in it
+            // is run.
+            return DataScriptReader.Read<Tag>(content);
         }
 
         private static string Quote(string value)
@@ -97,8 +93,9 @@ namespace UniversalAutomation
                 var tags = Deserialize(content);
                 foreach (var tag in tags)
                 {
-                    // The Added case inserts every tag with no existence check, unlike the
-                    // Modified case.
+                    // A commit applied again after a failed sync finds its tags stored.
+                    if (_database.Tags.Where(m => m.Name == tag.Name).Exists())
+                        continue;
                     _database.Tags.Insert(tag);
                 }
             }
@@ -109,6 +106,10 @@ namespace UniversalAutomation
                 foreach (var item in tags)
                 {
                     _database.Tags.Delete(item);
+                }
+                foreach (var item in _database.ScriptTags.ToArray())
+                {
+                    _database.ScriptTags.Delete(item);
                 }
             }
             if (gitChange.Type == ChangeType.Modified)

@@ -26,7 +26,7 @@ namespace UniversalAutomation
         {
             var filePath = Path.Combine(".ua", "variables.ps1");
             var variables = GetCurrentVariables()
-                .Where(m => !m.Name.Equals(entity.Name))
+                .Where(m => !m.Name.Equals(entity.Name, StringComparison.OrdinalIgnoreCase))
                 .ToList();
             var serialized = _variableSerializer.Serialize(variables);
             _gitService.WriteFileAndCommit(filePath, serialized, $"Removed variable: {entity.Name}", "System");
@@ -109,6 +109,11 @@ namespace UniversalAutomation
                     {
                         variable.SecretManager = _database.SecretManagers.Where(m => m.Name.Equals(updatedVariable.SecretManager, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
                         variable.Secret = true;
+                    }
+                    else
+                    {
+                        variable.SecretManager = null;
+                        variable.Secret = false;
                     }
                     _database.Variables.Update(variable);
                 }

@@ -28,10 +28,10 @@ namespace UniversalAutomation
         public SwitchParameter Force { get; set; }
 
         /// <summary>
-        /// Signs the token. Unless a key is passed, the signature uses this fixed default.
+        /// Signs the token; it is the server's own key, so it has no default.
         /// </summary>
-        [Parameter]
-        public string SigningKey { get; set; } = "REPLACE_WITH_SIGNING_KEY";
+        [Parameter(Mandatory = true)]
+        public string SigningKey { get; set; }
 
         protected override void EndProcessing()
         {

@@ -30,8 +30,7 @@ namespace UniversalAutomation
         public Identity Identity { get; set; }
 
         /// <summary>
-        /// The FolderId set is handled in EndProcessing. With several piped folder Ids, only the
-        /// last bound value is queried.
+        /// The FolderId set is handled per record, so each piped folder Id is queried.
         /// </summary>
         [Parameter(
             Mandatory = true,
@@ -58,11 +57,15 @@ namespace UniversalAutomation
 
         protected override void ProcessRecord()
         {
-            // Only the Identity set is handled per record. Every other set runs once, in
-            // EndProcessing.
+            // Only the Identity and FolderId sets are handled per record. Every other set runs
+            // once, in EndProcessing.
             if (ParameterSetName == "Identity")
             {
                 WriteObject(RestService.Get<Script[]>(Identity.Id, "identity", "script"), true);
+            }
+            else if (ParameterSetName == "FolderId")
+            {
+                WriteObject(RestService.Get<Script[]>(FolderId, "folder", "script"), true);
             }
         }
 
@@ -71,10 +74,6 @@ namespace UniversalAutomation
             if (ParameterSetName == "All")
             {
                 WriteObject(RestService.Get<Script>(), true);
-            }
-            else if (ParameterSetName == "FolderId")
-            {
-                WriteObject(RestService.Get<Script[]>(FolderId, "folder", "script"), true);
             }
             else if (ParameterSetName == "Id")
             {

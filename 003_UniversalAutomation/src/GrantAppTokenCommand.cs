@@ -45,11 +45,11 @@ namespace UniversalAutomation
         public string Issuer { get; set; } = "Calroro Software";
 
         /// <summary>
-        /// Used only in the Generate mode. Unless a key is passed, the signature uses this fixed
-        /// default.
+        /// Used only in the Generate mode, where it is needed: it is the server's own key, so it
+        /// has no default.
         /// </summary>
-        [Parameter]
-        public string SigningKey { get; set; } = "REPLACE_WITH_SIGNING_KEY";
+        [Parameter(Mandatory = true, ParameterSetName = "Generate")]
+        public string SigningKey { get; set; }
         
         protected override void EndProcessing()
         {

@@ -65,6 +65,11 @@ namespace UniversalAutomation
         public object GetDynamicParameters()
         {
             RuntimeDefinedParameterDictionary dictionary = new RuntimeDefinedParameterDictionary();
+            if (Script == null && Id == 0)
+            {
+                // Piped input is bound after this call, so no script is known yet.
+                return dictionary;
+            }
             ScriptParameter[] scriptParameters = GetScriptParameters();
             foreach (var spr in scriptParameters)
             {
@@ -94,6 +99,12 @@ namespace UniversalAutomation
             if (ParameterSetName == "Script")
             {
                 Id = Script.Id;
+            }
+            else if (Script?.Id != Id)
+            {
+                // A script loaded for another Id, by an earlier record or while binding, is
+                // loaded again for this one.
+                Script = null;
             }
             ScriptParameter[] scriptParameters = GetScriptParameters();
             List<JobParameter> jobParameters = new List<JobParameter>();

@@ -28,9 +28,9 @@ namespace UniversalAutomation
 
         private static void ProcessObj(JObject jObject, XElement obj)
         {
-            // Descendants searches the whole subtree, so a nested object's ToString can name a
-            // parent that has none. The name falls back to the N attribute, then to "object".
-            var name = obj.Descendants(ns + "ToString")?.FirstOrDefault()?.Value;
+            // Only the object's own ToString names it; the name falls back to the N attribute,
+            // then to "object".
+            var name = obj.Elements(ns + "ToString")?.FirstOrDefault()?.Value;
             if (name == null)
             {
                 name = obj.Attributes("N")?.FirstOrDefault()?.Value;

@@ -96,14 +96,14 @@ namespace UniversalAutomation
                     else
                     {
                         // Attach failure surfaces the Win32 error code.
-                        throw new Win32Exception(UAServer.GetLastError());
+                        throw new Win32Exception(Marshal.GetLastWin32Error());
                     }
                 }
             }
 
             if (_ps != null)
             { 
-                _ps.EndInvoke(null);
+                _ps.Stop();
                 _ps.Dispose();
                 _ps = null;
             }

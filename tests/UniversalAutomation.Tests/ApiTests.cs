@@ -43,6 +43,7 @@ namespace UniversalAutomation.Tests
             Assert.Contains("already exists", Assert.ThrowsAny<Exception>(() => _server.Invoke("New-UAScript -Name Report -ScriptBlock { }")).Message);
             Assert.Equal(script.Id, _server.Single<Script>("Get-UAScript -Id $args[0]", script.Id).Id);
             Assert.Equal(script.Id, _server.Single<Script>("Get-UAScript -FolderId $args[0]", script.Folder.Id).Id);
+            Assert.Subset(_server.Many<Script>("$args[0], 1 | Get-UAScript", script.Folder.Id).Select(m => m.Name).ToHashSet(), new[] { "Report.ps1", "Other.ps1" }.ToHashSet());
             Assert.Equal(new[] { "Report.ps1" }, _server.Many<Script>("Get-UAScript -Tag (Get-UATag -Name Reports)").Select(m => m.Name));
             Assert.Contains("$ScriptInfo.Tags = @('Reports')", ReadFile(".ua/Daily/Report.Meta.ps1"));
 

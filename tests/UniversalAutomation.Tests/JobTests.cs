@@ -53,15 +53,23 @@ namespace UniversalAutomation.Tests
         [Fact]
         public void AJobWaitsOnFeedbackUntilItIsAnswered()
         {
-            var job = _server.Single<Job>("Invoke-UAScript -Script (New-UAScript -Name Ask -ScriptBlock { $answer = Read-Host; Write-Host \"got $answer\" })");
+            var job = _server.Single<Job>("Invoke-UAScript -Script (New-UAScript -Name Ask -ScriptBlock { $answer = Read-Host; function Ask { param([Parameter(Mandatory)]$First, [Parameter(Mandatory)]$Second) \"$First $Second\" }; Write-Host \"got $answer\" (Ask) })");
             _server.WaitFor<Job>($"Get-UAJob -Id {job.Id}", m => m.Status == JobStatus.WaitingOnFeedback);
 
             var feedback = _server.Single<JobFeedback>($"Get-UAJobFeedback -JobId {job.Id}");
-            _server.Invoke($"Set-UAJobFeedback -JobFeedback (Get-UAJobFeedback -JobId {job.Id}) -Response yes; Wait-UAJob -JobId {job.Id} -Timeout 60000");
+            _server.Invoke($"Set-UAJobFeedback -JobFeedback (Get-UAJobFeedback -JobId {job.Id}) -Response yes");
+            // Both missing mandatory parameters are asked for, one after the other.
+            foreach (var (field, answer) in new[] { ("First", "one"), ("Second", "two") })
+            {
+                var asked = _server.WaitFor<JobFeedback>($"Get-UAJobFeedback -JobId {job.Id} | ? Complete -eq $false", m => m != null);
+                Assert.Equal(field, asked?.Message);
+                _server.Invoke($"Set-UAJobFeedback -JobFeedback (Get-UAJobFeedback -JobId {job.Id} | ? Complete -eq $false) -Response {answer}");
+            }
+            _server.Invoke($"Wait-UAJob -JobId {job.Id} -Timeout 60000");
 
             Assert.Equal(("Read-Host", false), (feedback.Message, feedback.Complete));
             Assert.Equal(JobStatus.Completed, _server.Single<Job>($"Get-UAJob -Id {job.Id}").Status);
-            Assert.Equal("got yes", _server.Many<JobOutput>($"Get-UAJobOutput -JobId {job.Id}").First().Message);
+            Assert.Equal("got yes one two", _server.Many<JobOutput>($"Get-UAJobOutput -JobId {job.Id}").First().Message);
         }
 
         [Fact]
@@ -92,7 +100,7 @@ namespace UniversalAutomation.Tests
         {
             var script = _server.Single<Script>("New-UAScript -Name Counted -ScriptBlock { } -ManualTime 30");
             var first = _server.Single<Job>("Invoke-UAScript -Script $args[0] | Wait-UAJob; Get-UAJob -Script $args[0]", script);
-            var second = _server.Single<Job>("$null = Invoke-UAScript -Script $args[0] -Notes second; Get-UAJob -Script $args[0] -First 1", script);
+            var second = _server.Single<Job>("$null = $args[0].Id | Invoke-UAScript -Notes second; Get-UAJob -Script $args[0] -First 1", script);
             var stats = _server.Single<Stats>("Get-UAStats");
 
             Assert.True(second.Id > first.Id);

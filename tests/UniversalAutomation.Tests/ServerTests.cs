@@ -52,7 +52,9 @@ namespace UniversalAutomation.Tests
             Directory.CreateDirectory(Path.Combine(work, "Tools"));
             File.WriteAllText(Path.Combine(work, "Tools", "hello.ps1"), "param([string]$Who = 'world', [int]$Times)\n\"hello $Who\"");
             File.WriteAllText(Path.Combine(work, ".ua", "tags.ps1"), "[UniversalAutomation.Tag]::new('remote', 'from git', 'red')");
-            File.WriteAllText(Path.Combine(work, ".ua", "variables.ps1"), "[UniversalAutomation.VariableInfo]::new('RemoteVariable', 'remote value')");
+            File.WriteAllText(Path.Combine(work, ".ua", "variables.ps1"), "[UniversalAutomation.VariableInfo]::new('RemoteVariable', 'remote value')\n[UniversalAutomation.VariableInfo]::new('Hidden', 'Vault', $true)");
+            Directory.CreateDirectory(Path.Combine(work, ".ua", "Tools"));
+            File.WriteAllText(Path.Combine(work, ".ua", "Tools", "hello.Meta.ps1"), "$ScriptInfo = [UniversalAutomation.ScriptInfo]::new()\n$ScriptInfo.FullPath = 'Tools/hello.ps1'\n$ScriptInfo.Tags = @('remote')\n$ScriptInfo");
             File.WriteAllText(Path.Combine(work, ".ua", "settings.ps1"), "$Settings = [UniversalAutomation.Settings]::new()\n$Settings.GroomDays = 7\n$Settings.LogLevel = 'Warning'\n$Settings");
             Git(work, "add", "-A");
             Git(work, "-c", "user.name=alice", "-c", "user.email=alice@example.com", "commit", "-m", "Add things");
@@ -68,7 +70,21 @@ namespace UniversalAutomation.Tests
             Assert.Equal("red", server.Single<Tag>("Get-UATag -Name remote").Color);
             Assert.Equal("remote value", server.Single<Variable>("Get-UAVariable -Name RemoteVariable").Value);
             Assert.Equal(7, server.Single<Settings>("Get-UASetting").GroomDays);
+            Assert.Equal("remote", server.Single<Tag>("Get-UAScriptTag -Script (Get-UAScript -Name hello.ps1)").Name);
 
+            // A metadata file deleted takes the script's tags with it; a secret variable written
+            // as a plain one is no longer secret; with no metadata file, untagging writes none.
+            Git(work, "rm", "-q", ".ua/Tools/hello.Meta.ps1");
+            File.WriteAllText(Path.Combine(work, ".ua", "variables.ps1"), "[UniversalAutomation.VariableInfo]::new('RemoteVariable', 'remote value')\n[UniversalAutomation.VariableInfo]::new('Hidden', 'plain now')");
+            Git(work, "-c", "user.name=alice", "-c", "user.email=alice@example.com", "commit", "-q", "-am", "Untag and unhide");
+            Git(work, "push", "origin", "HEAD");
+            server.Invoke("New-UAFolder -Name First");
+            Assert.Empty(server.Invoke("Get-UAScriptTag -Script (Get-UAScript -Name hello.ps1)"));
+            Assert.Equal("plain now:False", server.Many<Variable>("Get-UAVariable -Name Hidden").Select(m => m.Value + ":" + m.Secret).Single());
+            server.Invoke("$s = Get-UAScript -Name hello.ps1; $t = Get-UATag -Name remote; Add-UAScriptTag -Script $s -Tag $t; Remove-UAScriptTag -Script $s -Tag $t");
+            Assert.False(File.Exists(Path.Combine(server.Repository, ".ua", "Tools", "hello.Meta.ps1")));
+
+            Git(work, "pull", "-q", "origin");
             Git(work, "rm", "-r", "-q", "Tools", ".ua/tags.ps1", ".ua/variables.ps1");
             Git(work, "-c", "user.name=alice", "-c", "user.email=alice@example.com", "commit", "-m", "Remove things");
             Git(work, "push", "origin", "HEAD");
@@ -77,10 +93,26 @@ namespace UniversalAutomation.Tests
             Assert.Empty(server.Invoke("Get-UAScript"));
             Assert.Empty(server.Invoke("Get-UATag"));
             Assert.Empty(server.Invoke("Get-UAVariable"));
-            Assert.Equal(new[] { "/", "Trigger" }, server.Many<Folder>("Get-UAFolder").Select(m => m.Name));
+            Assert.Equal(new[] { "/", "First", "Trigger" }, server.Many<Folder>("Get-UAFolder").Select(m => m.Name));
             Assert.All(server.Many<GitStatus>("Get-UAGitStatus"), m => Assert.Equal(GitStatusResult.Success, m.Result));
             Git(work, "pull", "-q", "origin");
             Assert.True(File.Exists(Path.Combine(work, "Trigger", FolderSync.KeepFile)));
+
+            // A commit that fails to sync is applied again with the commit that mends it.
+            File.WriteAllText(Path.Combine(work, ".ua", "tags.ps1"), "[UniversalAutomation.Tag]::new('again', '', 'blue'");
+            File.WriteAllText(Path.Combine(work, ".ua", "variables.ps1"), "[UniversalAutomation.VariableInfo]::new('Later', 'after the fix')");
+            Git(work, "add", "-A");
+            Git(work, "-c", "user.name=alice", "-c", "user.email=alice@example.com", "commit", "-q", "-m", "Broken tags");
+            Git(work, "push", "origin", "HEAD");
+            server.Invoke("New-UAFolder -Name Second");
+            Assert.Contains(server.Many<GitStatus>("Get-UAGitStatus"), m => m.Result == GitStatusResult.Failed);
+            Git(work, "pull", "-q", "origin");
+            File.WriteAllText(Path.Combine(work, ".ua", "tags.ps1"), "[UniversalAutomation.Tag]::new('again', '', 'blue')");
+            Git(work, "-c", "user.name=alice", "-c", "user.email=alice@example.com", "commit", "-q", "-am", "Mended tags");
+            Git(work, "push", "origin", "HEAD");
+            server.Invoke("New-UAFolder -Name Third");
+            Assert.Equal("after the fix", server.Single<Variable>("Get-UAVariable -Name Later").Value);
+            Assert.Equal("blue", server.Single<Tag>("Get-UATag -Name again").Color);
             Directory.Delete(folder, true);
         }
 

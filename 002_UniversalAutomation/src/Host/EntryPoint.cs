@@ -60,7 +60,7 @@ namespace UniversalAutomation.Host
                 }
 
                 var protocol = new GrpcProtocol(request.Port);
-                var runspace = RunspaceFactory.CreateRunspace(new AutomationHost(protocol), sessionState);
+                using var runspace = RunspaceFactory.CreateRunspace(new AutomationHost(protocol), sessionState);
                 runspace.Open();
 
                 _logger.Verbose("Report runspace: {Id}", runspace.Id);
@@ -144,7 +144,7 @@ namespace UniversalAutomation.Host
 
                     };
 
-                    _jobWaitEvent = new ManualResetEvent(false);
+                    _jobWaitEvent = new ManualResetEvent(_canceled);
 
                     var asyncResult = powerShellInstance.BeginInvoke();
 
@@ -193,7 +193,7 @@ namespace UniversalAutomation.Host
             await Task.CompletedTask;
 
             _canceled = true;
-            _jobWaitEvent.Set();
+            _jobWaitEvent?.Set();
 
             return new nullMessage();
         }

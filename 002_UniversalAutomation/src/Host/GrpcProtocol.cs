@@ -35,12 +35,13 @@ namespace UniversalAutomation.Host
 
         public Dictionary<string, PSObject> Prompt(string caption, string message, System.Collections.ObjectModel.Collection<FieldDescription> descriptions)
         {
-            // Only the first field is sent and answered; First throws on an empty collection, and
-            // any further fields get no entry in the result.
-            var description = descriptions.First();
-            var result = this._client.requestFeedback(new UniversalAutomationProtocol.requestFeedbackRequest() { Message = description.Name });
+            // Each field is sent and answered in turn, and each answer is kept under its name.
             var dict = new Dictionary<string, PSObject>();
-            dict.Add(description.Name, result.Response);
+            foreach (var description in descriptions)
+            {
+                var result = this._client.requestFeedback(new UniversalAutomationProtocol.requestFeedbackRequest() { Message = description.Name });
+                dict.Add(description.Name, result.Response);
+            }
             return dict;
         }
 

@@ -11,18 +11,7 @@ namespace UniversalAutomation.Services
     {
         public ScriptInfo Deserialize(string script)
         {
-            using (var powerShellInstance = PowerShell.Create())
-            {
-                powerShellInstance.AddScript(script);
-                var info = powerShellInstance.Invoke<ScriptInfo>();
-
-                if (powerShellInstance.HadErrors)
-                {
-                    throw new Exception("Failed to deserialize Script metadata. " + powerShellInstance.Streams.Error[0]);
-                }
-
-                return info.FirstOrDefault();
-            }
+            return DataScriptReader.Read<ScriptInfo>(script).FirstOrDefault();
         }
 
         public string Serialize(Script script)

@@ -29,18 +29,7 @@ namespace UniversalAutomation.Services
 
         public IEnumerable<VariableInfo> Deserialize(string value)
         {
-            using (var powerShellInstance = PowerShell.Create())
-            {
-                powerShellInstance.AddScript(value);
-                var deserialized = powerShellInstance.Invoke<VariableInfo>();
-
-                if (powerShellInstance.HadErrors)
-                {
-                    throw new Exception("Error while reading variables. " + powerShellInstance.Streams.Error[0]);
-                }
-
-                return deserialized;
-            }
+            return DataScriptReader.Read<VariableInfo>(value);
         }
     }
 }

@@ -63,14 +63,19 @@ namespace UniversalAutomation.ViewModels
 					Page = queryable.Page(m => m.Id, OrderDirection, Skip.Value, Take.Value);
 				}
 
-				if (OrderBy.Equals("StartTime", StringComparison.OrdinalIgnoreCase))
+				else if (OrderBy.Equals("StartTime", StringComparison.OrdinalIgnoreCase))
 				{
 					Page = queryable.Page(m => m.StartTime, OrderDirection, Skip.Value, Take.Value);
 				}
 
-				if (OrderBy.Equals("EndTime", StringComparison.OrdinalIgnoreCase))
+				else if (OrderBy.Equals("EndTime", StringComparison.OrdinalIgnoreCase))
 				{
 					Page = queryable.Page(m => m.EndTime, OrderDirection, Skip.Value, Take.Value);
+				}
+				else
+				{
+					// Any other column pages by Id.
+					Page = queryable.Page(m => m.Id, OrderDirection, Skip.Value, Take.Value);
 				}
 			}
 			else
