@@ -24,7 +24,7 @@ namespace UniversalAutomation.Tests
         public const string SigningKey = "a signing key that is long enough for HS256";
 
         public static readonly string OutputFolder = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..",
-            "002_UniversalAutomation", "bin", new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name, "net10.0"));
+            "UniversalAutomation", "bin", new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name, "net10.0"));
 
         private readonly string[] _arguments;
         private Process _process;
