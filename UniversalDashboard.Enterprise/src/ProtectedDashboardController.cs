@@ -11,16 +11,10 @@ using NLog;
 using UniversalDashboard.Controllers;
 using UniversalDashboard.Interfaces;
 using UniversalDashboard.Models;
-using NLog;
 using UniversalDashboard.Enterprise;
-using Microsoft.AspNetCore.Authorization;
-using UniversalDashboard.Interfaces;
 using UniversalDashboard.Services;
 using UniversalDashboard.Utilities;
 using Microsoft.AspNetCore.Http;
-using Microsoft.AspNetCore.Mvc;
-using UniversalDashboard.Models;
-using System.Threading.Tasks;
 
 namespace UniversalDashboard
 {
@@ -98,7 +92,7 @@ namespace UniversalDashboard
 	{
 		public static string GetSessionId(this ISession session)
 		{
-			var sessionId = default(Guid);
+			Guid sessionId;
 
 			if(session.TryGetValue("SessionId", out byte[] sessionIdArray))
 			{

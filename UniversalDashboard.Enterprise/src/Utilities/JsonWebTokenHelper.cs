@@ -114,7 +114,6 @@ namespace UniversalDashboard.Utilities
         public SymmetricSecurityKey CreateSecurityKey()
         {
             var rawKey = Encoding.UTF8.GetBytes(_jwtSigningKey);
-            var base64Key = Convert.ToBase64String(rawKey);
             return new SymmetricSecurityKey(rawKey);
         }
 
