@@ -106,7 +106,6 @@ namespace UniversalAutomation
         public SymmetricSecurityKey CreateSecurityKey()
         {
             var key = Encoding.UTF8.GetBytes(_jwtSigningKey);
-            var base64 = Convert.ToBase64String(key);
             return new SymmetricSecurityKey(key);
         }
 

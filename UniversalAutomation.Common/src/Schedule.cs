@@ -122,13 +122,13 @@ namespace UniversalAutomation
         /// </summary>
         public override bool Equals(object obj)
         {
-            var si = obj as Schedule;
-            if (si == null) return false;
-            if (!string.IsNullOrEmpty(si.Cron) && si.Cron == Cron) return true;
-            if (si.Delay.HasValue && Delay.HasValue &&
-                si.Delay.Value == Delay.Value) return true;
-            if (si.OneTime.HasValue && OneTime.HasValue &&
-                si.OneTime.Value == OneTime.Value)
+            var schedule = obj as Schedule;
+            if (schedule == null) return false;
+            if (!string.IsNullOrEmpty(schedule.Cron) && schedule.Cron == Cron) return true;
+            if (schedule.Delay.HasValue && Delay.HasValue &&
+                schedule.Delay.Value == Delay.Value) return true;
+            if (schedule.OneTime.HasValue && OneTime.HasValue &&
+                schedule.OneTime.Value == OneTime.Value)
             {
                 return true;
             }

@@ -112,8 +112,8 @@ namespace UniversalAutomation
         public override bool Equals(object obj)
         {
             var si = obj as ScheduleInfo;
-            var sss = obj as Schedule;
-            if (si == null && sss == null) return false;
+            var schedule = obj as Schedule;
+            if (si == null && schedule == null) return false;
             if (si != null)
             {
                 if (!string.IsNullOrEmpty(si.Cron) && si.Cron == Cron) return true;
@@ -122,13 +122,13 @@ namespace UniversalAutomation
                 if (si.OneTime.HasValue && OneTime.HasValue &&
                     si.OneTime.Value == OneTime.Value) return true;
             }
-            if (sss != null)
+            if (schedule != null)
             {
-                if (!string.IsNullOrEmpty(sss.Cron) && sss.Cron == Cron) return true;
-                if (sss.Delay.HasValue && Delay.HasValue &&
-                    sss.Delay.Value == Delay.Value) return true;
-                if (sss.OneTime.HasValue && OneTime.HasValue &&
-                    sss.OneTime.Value == OneTime.Value) return true;
+                if (!string.IsNullOrEmpty(schedule.Cron) && schedule.Cron == Cron) return true;
+                if (schedule.Delay.HasValue && Delay.HasValue &&
+                    schedule.Delay.Value == Delay.Value) return true;
+                if (schedule.OneTime.HasValue && OneTime.HasValue &&
+                    schedule.OneTime.Value == OneTime.Value) return true;
             }
             return false;
         }
