@@ -71,22 +71,22 @@ namespace UniversalAutomation
                 return dictionary;
             }
             ScriptParameter[] scriptParameters = GetScriptParameters();
-            foreach (var spr in scriptParameters)
+            foreach (var scriptParameter in scriptParameters)
             {
                 var type = typeof(object);
                 try
                 {
-                    type = LanguagePrimitives.ConvertTo<Type>(spr.Type);
+                    type = LanguagePrimitives.ConvertTo<Type>(scriptParameter.Type);
                 }
                 catch(Exception e)
                 {
                     WriteWarning(e.Message);
                 }
-                var param = new RuntimeDefinedParameter(spr.Name, type, new System.Collections.ObjectModel.Collection<Attribute>(){
+                var param = new RuntimeDefinedParameter(scriptParameter.Name, type, new System.Collections.ObjectModel.Collection<Attribute>(){
                     new ParameterAttribute()
                 });
 
-                dictionary.Add(spr.Name, param);
+                dictionary.Add(scriptParameter.Name, param);
             }
 
             return dictionary;

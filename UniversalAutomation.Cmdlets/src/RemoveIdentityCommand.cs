@@ -6,7 +6,7 @@ namespace UniversalAutomation
     /// Deletes each identity piped in, one call per record. Nothing is written to the pipeline.
     /// </summary>
     [Cmdlet(VerbsCommon.Remove,"UAIdentity")]
-    public class RemovePowerShellIdentityCommand : RemoteCommand
+    public class RemoveIdentityCommand : RemoteCommand
     {
         [Parameter(Mandatory = true, ValueFromPipeline = true, Position = 0)]
         public Identity Identity { get; set; }
