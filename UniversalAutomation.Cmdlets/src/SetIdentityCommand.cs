@@ -49,7 +49,7 @@ namespace UniversalAutomation
                 currentIdentity.Role = Role;
             }
 
-            var result = RestService.Put(currentIdentity);    // Update object
+            RestService.Put(currentIdentity);    // Update object
 
 
 

@@ -61,7 +61,7 @@ namespace UniversalAutomation
                 currentPowershellVersion.Arguments = Arguments;
             }
 
-            var result = RestService.Put(currentPowershellVersion);    // Update object
+            RestService.Put(currentPowershellVersion);    // Update object
         }
     }
 }

@@ -132,7 +132,7 @@ namespace UniversalAutomation
             }
             currentScript.CommitNotes = Notes;
 
-            var result = RestService.Put(currentScript);    // Update object
+            RestService.Put(currentScript);    // Update object
 
         }
     }

@@ -66,7 +66,7 @@ namespace UniversalAutomation
                 currentSecretManager.RequiredPowerShellVersion = RequiredPowerShellVersion;
             }
 
-            var result = RestService.Put(currentSecretManager);    // Update object 
+            RestService.Put(currentSecretManager);    // Update object 
 
         }
     }

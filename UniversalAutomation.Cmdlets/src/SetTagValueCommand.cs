@@ -54,7 +54,7 @@ namespace UniversalAutomation
                 currentTag.Name = Name;
             }
 
-            var result = RestService.Put(currentTag);    // Update object
+            RestService.Put(currentTag);    // Update object
         }
     }
 }

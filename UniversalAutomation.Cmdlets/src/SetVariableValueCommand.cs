@@ -50,7 +50,7 @@ namespace UniversalAutomation
                 currentVariable.Name = Name;
             }
 
-            var result = RestService.Put(currentVariable);    // Update object 
+            RestService.Put(currentVariable);    // Update object 
 
         }
     }
