@@ -74,7 +74,7 @@ namespace UniversalAutomation {
             if (type == ChangeType.Added || type == ChangeType.Copied) {
                 // The folder walk starts from the folder with id 1, and any script whose folders
                 // are not found is filed under it.
-                var folderId = 1;
+                long folderId = 1;
                 Folder parentFolder = null;
                 // Keeps every path segment except the file name, so "A/B/x.ps1" gives the segments
                 // "A" and "B".
@@ -84,7 +84,7 @@ namespace UniversalAutomation {
                         .FirstOrDefault();
                     if (parentFolder == null)
                         break;
-                    folderId = (int)parentFolder.Id;
+                    folderId = parentFolder.Id;
                 }
                 if (parentFolder == null) {
                     parentFolder = new Folder() {
@@ -141,7 +141,7 @@ namespace UniversalAutomation {
                 var script = _database.Scripts.Where(m => m.FullPath == change.Path).FirstOrDefault();
 
                 if (script == null) {
-                    _logger.LogInformation("Failed to locate script: " + (change.Path));
+                    _logger.LogInformation("Failed to locate script: " + change.Path);
                     return;
                 }
 

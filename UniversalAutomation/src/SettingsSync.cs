@@ -60,9 +60,9 @@ namespace UniversalAutomation
             var settings = _settingsSerializer.Deserialize(settingsContent);
             
             // Exactly one settings record is assumed; First throws if none is stored.
-            var delSet = _database.Settings.First();
+            var oldSettings = _database.Settings.First();
             
-            _database.Settings.Delete(delSet);
+            _database.Settings.Delete(oldSettings);
             _database.Settings.Insert(settings);
 
             // Logging picks up the new settings without a restart.

@@ -129,8 +129,8 @@ namespace UniversalAutomation
                     Description = "Universal Automation REST API",
                 });
                 //Set the comments path for the Swagger JSON and UI.
-                var appContext = Assembly.GetExecutingAssembly().GetName();
-                var name = appContext.Name + ".xml";
+                var assemblyName = Assembly.GetExecutingAssembly().GetName();
+                var name = assemblyName.Name + ".xml";
                 var xmlFile = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location).Replace("/file:", ""), name);
                 if (File.Exists(xmlFile))
                 {
@@ -161,10 +161,10 @@ namespace UniversalAutomation
             {
                 var powerShellResolver = provider.GetService<IPowerShellResolver>();
                 var versions = powerShellResolver.GetInstalledVersions();
-                foreach (var version in versions.GroupBy(m => m.Version))
+                foreach (var group in versions.GroupBy(m => m.Version))
                 {
-                    var group = version.First();
-                    database.PowerShellVersions.Insert(group);
+                    var version = group.First();
+                    database.PowerShellVersions.Insert(version);
                 }
             }
             // The database file stays with the application's own provider alone.

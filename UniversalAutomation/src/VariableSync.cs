@@ -58,19 +58,18 @@ namespace UniversalAutomation
         private IEnumerable<VariableInfo> GetCurrentVariables()
         {
             var filePath = Path.Combine(".ua", "variables.ps1");
-            string currentSettings = string.Empty;
+            string content = string.Empty;
             if (_gitService.FileExists(filePath))
             {
-                currentSettings = _gitService.GetFileContent(filePath);
+                content = _gitService.GetFileContent(filePath);
             }
 
-            if (String.IsNullOrEmpty(currentSettings))
+            if (String.IsNullOrEmpty(content))
             {
                 return new VariableInfo[0];
             }
 
-            var variables = _variableSerializer.Deserialize(currentSettings);
-            return variables;
+            return _variableSerializer.Deserialize(content);
         }
 
         public override void Sync(GitChange change)

@@ -36,8 +36,6 @@ namespace UniversalAutomation.Host
 
             await Task.CompletedTask;
 
-            var outputList = new List<scriptOutput>();
-
             var response = new executeScriptResponse();
 
             try
@@ -125,9 +123,9 @@ namespace UniversalAutomation.Host
                         powerShellInstance.AddParameter(param.Name, PSSerializer.Deserialize(param.Value));
                     }
 
-                    var emailAttachments = new List<string>();
+                    var pipelineOutput = new List<string>();
                     powerShellInstance.AddCommand("Out-UAPipeline")
-                        .AddParameter("Collection", emailAttachments);
+                        .AddParameter("Collection", pipelineOutput);
 
                     powerShellInstance.AddCommand("Out-Default");
 
@@ -159,9 +157,9 @@ namespace UniversalAutomation.Host
 
                     powerShellInstance.EndInvoke(asyncResult);
 
-                    if (emailAttachments.Any())
+                    if (pipelineOutput.Any())
                     {
-                        response.ScriptOutput.AddRange(emailAttachments.Select(m => new scriptOutput { Data = m }));
+                        response.ScriptOutput.AddRange(pipelineOutput.Select(m => new scriptOutput { Data = m }));
                     }
 
                     if (request.ErrorAction == ScriptErrorAction.Stop)
