@@ -8,8 +8,7 @@ namespace UniversalAutomation
     {
         public async Task<string> GetAccessTokenAsync(HttpContext httpContext)
         {
-            var accessToken = await httpContext.GetTokenAsync("access_token");
-            return accessToken;
+            return await httpContext.GetTokenAsync("access_token");
         }
     }
 }

@@ -64,7 +64,7 @@ namespace UniversalAutomation.Services
                 }
             }
 
-            var powerShellScript = new ScriptInfo
+            var scriptInfo = new ScriptInfo
             {
                 Description = script.Description,
                 ErrorAction = script.ErrorAction,
@@ -78,7 +78,7 @@ namespace UniversalAutomation.Services
                 DisableManualInvocation = script.DisableManualInvocation
             };
 
-            return Serialize(powerShellScript);
+            return Serialize(scriptInfo);
         }
 
         public string Serialize(ScriptInfo script)
@@ -91,7 +91,7 @@ namespace UniversalAutomation.Services
                 tags += ")";
             }
 
-            string yaml = string.Empty;
+            string schedules = string.Empty;
 
             if (script.Schedules?.Any() == true)
             {
@@ -133,10 +133,10 @@ namespace UniversalAutomation.Services
                     }
                 }
 
-                yaml += scheduleList.Aggregate((x, y) => x + Environment.NewLine + y);
+                schedules += scheduleList.Aggregate((x, y) => x + Environment.NewLine + y);
             }
 
-            var functionScript = string.Format(@"$ScriptInfo = [UniversalAutomation.ScriptInfo]::new()
+            return string.Format(@"$ScriptInfo = [UniversalAutomation.ScriptInfo]::new()
 $Schedules = @()
 {0}
 $ScriptInfo.Name = '{1}'
@@ -149,9 +149,7 @@ $ScriptInfo.RequiredPowerShellVersion = '{6}'
 $ScriptInfo.ErrorAction = '{7}'
 $ScriptInfo.DisableManualInvocation = ${8}
 $ScriptInfo.Status = '{9}'
-$ScriptInfo", yaml, script.Name?.Replace("'", "''"), script.Description?.Replace("'", "''"), script.ManualTime, tags, script.FullPath?.Replace("'", "''"), script.RequiredPowerShellVersion?.Replace("'", "''"), script.ErrorAction, script.DisableManualInvocation, script.Status);
-
-            return functionScript;
+$ScriptInfo", schedules, script.Name?.Replace("'", "''"), script.Description?.Replace("'", "''"), script.ManualTime, tags, script.FullPath?.Replace("'", "''"), script.RequiredPowerShellVersion?.Replace("'", "''"), script.ErrorAction, script.DisableManualInvocation, script.Status);
         }
     }
 }
