@@ -31,11 +31,11 @@ namespace UniversalAutomation
             {
                 return;
             }
-            var file = _gitService.GetFileContent(TagFile);
-            var tags = Deserialize(file);
+            var content = _gitService.GetFileContent(TagFile);
+            var tags = Deserialize(content);
             tags = tags.Where(m => !m.Name.Equals(entity.Name, StringComparison.OrdinalIgnoreCase));
-            file = Serialize(tags);
-            _gitService.WriteFileAndCommit(TagFile, file, "Removed tag: "+entity.Name, "System");
+            content = Serialize(tags);
+            _gitService.WriteFileAndCommit(TagFile, content, "Removed tag: "+entity.Name, "System");
         }
 
         public override void Set(Tag entity)
