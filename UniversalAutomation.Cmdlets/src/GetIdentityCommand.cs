@@ -34,8 +34,7 @@ namespace UniversalAutomation
             else if (ParameterSetName == "Name")
             {
                 // A string argument binds to the Name set. A numeric one binds to Id.
-                var result = RestService.Get<Identity>(Name);
-                WriteObject(result, true);
+                WriteObject(RestService.Get<Identity>(Name), true);
             }
             else
             {

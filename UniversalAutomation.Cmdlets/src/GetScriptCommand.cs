@@ -87,18 +87,18 @@ namespace UniversalAutomation
             {
                 // Tag filtering happens on the client: every script is fetched and then matched
                 // locally.
-                var script = RestService.Get<Script>();
-                var filteredScript = new List<Script>();
-                foreach (var s in script)
+                var scripts = RestService.Get<Script>();
+                var filteredScripts = new List<Script>();
+                foreach (var s in scripts)
                 {
                     // A tag matches by its Id; a script without tags matches none.
                     if (s.Tags?.Any(m => m.Id == Tag?.Id) == true)
                     {
-                        filteredScript.Add(s);
+                        filteredScripts.Add(s);
                     }
                 }
                 // Writes nothing when no script matches.
-                WriteObject(filteredScript, true);
+                WriteObject(filteredScripts, true);
             }
         }
     }

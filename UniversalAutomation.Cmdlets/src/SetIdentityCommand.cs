@@ -5,7 +5,6 @@ namespace UniversalAutomation
     [Cmdlet(VerbsCommon.Set, "UAIdentity")]
     public class SetIdentityCommand : RemoteCommand
     {
-        private const string ScriptBlockParameterSet = "ScriptBlock";
         [Parameter(Mandatory = true, ParameterSetName = "Id", Position = 0)]
         public long Id { get; set; }
 

@@ -33,7 +33,7 @@ namespace UniversalAutomation
             }
 
             // The controller name is passed explicitly here rather than taken from the type name.
-            var currentPowershellVersion = RestService.Get<PowerShellVersion>(Id, "PowerShellVersion");
+            var currentPowerShellVersion = RestService.Get<PowerShellVersion>(Id, "PowerShellVersion");
 
             // An explicitly bound empty Version or Path is rejected; omitted ones are left
             // unchanged.
@@ -43,7 +43,7 @@ namespace UniversalAutomation
                 {
                     throw new System.Exception("Version must not be null");
                 }
-                currentPowershellVersion.Version = Version;
+                currentPowerShellVersion.Version = Version;
             }
 
             if (MyInvocation.BoundParameters.ContainsKey("Path"))
@@ -52,16 +52,16 @@ namespace UniversalAutomation
                 {
                     throw new System.Exception("Version must not be null");
                 }
-                currentPowershellVersion.Path = Path;
+                currentPowerShellVersion.Path = Path;
             }
 
             // Arguments may be set to null or an empty array, since they are not checked.
             if (MyInvocation.BoundParameters.ContainsKey("Arguments"))
             {
-                currentPowershellVersion.Arguments = Arguments;
+                currentPowerShellVersion.Arguments = Arguments;
             }
 
-            RestService.Put(currentPowershellVersion);    // Update object
+            RestService.Put(currentPowerShellVersion);    // Update object
         }
     }
 }

@@ -5,7 +5,6 @@ namespace UniversalAutomation
     [Cmdlet(VerbsCommon.Set, "UAScript")]
     public class SetScriptCommand : RemoteCommand
     {
-        private const string ScriptBlockParameterSet = "ScriptBlock";
 
         [Parameter(Mandatory = true, ParameterSetName = "Id", Position = 0)]
         public long Id { get; set; }
@@ -115,7 +114,7 @@ namespace UniversalAutomation
             }
 
             // Runs after Content, so when both are bound the script block's text wins.
-            if(MyInvocation.BoundParameters.ContainsKey(ScriptBlockParameterSet))
+            if(MyInvocation.BoundParameters.ContainsKey("ScriptBlock"))
             {
                 currentScript.Content = ScriptBlock.ToString();
             }

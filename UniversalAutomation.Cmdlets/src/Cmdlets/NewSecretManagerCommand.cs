@@ -25,16 +25,15 @@ namespace UniversalAutomation.Cmdlets
 		/// </summary>
 		protected override void EndProcessing()
 		{
-			SecretManager m = RestService.Post<SecretManager>(new SecretManager
+			// Emits the manager the server returns.
+			WriteObject(RestService.Post<SecretManager>(new SecretManager
 			{
 				GetSecretScript = Get.ToString(),
 				Name = Name,
 				SetSecretScript = Set?.ToString(),
 				Description = Description,
 				RequiredPowerShellVersion = RequiredPowerShellVersion
-			});
-			// Emits the manager the server returns.
-			WriteObject(m);
+			}));
 		}
 	}
 }
